@@ -1,0 +1,6 @@
+/// <summary>
+/// A separate type marking the boss room; it adds nothing to RoomData.
+/// </summary>
+public class BossRoomData : RoomData
+{
+}

@@ -1,0 +1,11 @@
+/// <summary>
+/// Stored as integers, so reordering would change what saved values mean.
+/// </summary>
+public enum EquipableSlotType
+{
+    Ring,
+    Necklace,
+    Skill,
+    Ultimate,
+    Power
+}

@@ -1,0 +1,26 @@
+using UnityEngine;
+
+public class ResetAttack : StateMachineBehaviour
+{
+    Enemy enemy;
+
+    public override void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
+    {
+        // The Enemy is looked up once and cached, on the grandparent when there is one and
+        // otherwise on the parent. A grandparent without Enemy leaves it null, and the parent is
+        // not tried.
+        if (this.enemy == null && animator.gameObject.transform.parent.parent != null)
+        {
+            enemy = animator.gameObject.transform.parent.parent.gameObject.GetComponent<Enemy>();
+        }
+        else if (this.enemy == null)
+        {
+            enemy = animator.gameObject.transform.parent.gameObject.GetComponent<Enemy>();
+        }
+
+        if (enemy != null)
+        {
+            enemy.FinishedAttacking();
+        }
+    }
+}
