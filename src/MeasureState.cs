@@ -42,8 +42,8 @@ public class MeasureState : State
         _evadeSteer = new Evade(
             model.transform,
             _enemy.Player.GetComponent<Rigidbody>(),
-            maxAcceleration: 0.5f,
-            arriveRadius: 0.1f);
+            timePrediction: 0.5f,
+            errorRange: 0.1f);
 
 
         // Rotation is handled by FacePlayer and the stopping distance cleared while measuring.

@@ -1,4 +1,3 @@
-using DecisionTrees;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.InputSystem;

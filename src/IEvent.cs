@@ -1,0 +1,6 @@
+/// <summary>
+/// Marker for the payloads carried by GameEvents.
+/// </summary>
+public interface IEvent
+{
+}

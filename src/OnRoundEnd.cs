@@ -1,0 +1,3 @@
+public struct OnRoundEnd : IEvent
+{
+}

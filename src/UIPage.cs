@@ -1,0 +1,8 @@
+using UnityEngine;
+
+[System.Serializable]
+public class UIPage
+{
+    public string name;
+    public GameObject page;
+}
