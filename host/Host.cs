@@ -83,7 +83,7 @@ public static class Host
             case "release" when w.Length > 1: InputSimulator.Release(w[1]); Frames(1); return true;
             case "ui" when w.Length > 1: return Ui(w[1], output);
             case "set" when w.Length > 2: return SetValue(w[1], string.Join(" ", w.Skip(2)), output);
-            case "state": State.Print(output); return true;
+            case "state": StateReport.Print(output); return true;
         }
         return false;
     }

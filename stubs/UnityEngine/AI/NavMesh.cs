@@ -46,8 +46,8 @@ namespace UnityEngine.AI
         public bool autoBraking = true, updateRotation = true, autoRepath = true;
         public int avoidancePriority = 50, areaMask = NavMesh.AllAreas;
 
-        bool pathSet, stopped;
-        Vector3 dest, vel;
+        [System.NonSerialized] bool pathSet, stopped;
+        [System.NonSerialized] Vector3 dest, vel;
 
         public bool isStopped { get => stopped; set => stopped = value; }
         public bool hasPath => pathSet && isActiveAndEnabled;

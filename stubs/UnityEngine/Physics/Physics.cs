@@ -20,8 +20,7 @@ namespace UnityEngine
         public static bool queriesHitTriggers = true;
         public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);
 
-        static bool Accepts(Collider c, int mask, QueryTriggerInteraction q) =>
-            ((1 << c.gameObject.layer) & mask) != 0 &&
+        static bool Accepts(Collider c, QueryTriggerInteraction q) =>
             (!c.isTrigger || q == QueryTriggerInteraction.Collide || (q == QueryTriggerInteraction.UseGlobal && queriesHitTriggers));
 
         internal static bool Cast(Vector3 origin, Vector3 direction, out RaycastHit hit, float maxDistance, int mask, QueryTriggerInteraction q)
@@ -30,9 +29,9 @@ namespace UnityEngine
             if (direction.sqrMagnitude < 1e-12f) return false;
             Vector3 d = direction.normalized;
             bool found = false;
-            foreach (Collider c in PhysicsWorld.Colliders())
+            foreach (Collider c in PhysicsWorld.Colliders(mask))
             {
-                if (!Accepts(c, mask, q)) continue;
+                if (!Accepts(c, q)) continue;
                 if (Geo.Ray(c.GetShape(), origin, d, out float t, out Vector3 n) && t <= maxDistance && (!found || t < hit.distance))
                 {
                     found = true;
@@ -63,8 +62,8 @@ namespace UnityEngine
         static IEnumerable<Collider> InSphere(Vector3 position, float radius, int mask, QueryTriggerInteraction q)
         {
             Shape s = new Shape { c = position, p0 = position, p1 = position, r = radius };
-            foreach (Collider c in PhysicsWorld.Colliders())
-                if (Accepts(c, mask, q) && Geo.Overlap(s, c.GetShape())) yield return c;
+            foreach (Collider c in PhysicsWorld.Colliders(mask))
+                if (Accepts(c, q) && Geo.Overlap(s, c.GetShape())) yield return c;
         }
 
         public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) =>

@@ -15,10 +15,11 @@ namespace UnityEngine
             return list;
         }
 
-        public static IEnumerable<Collider> Colliders()
+        // Live enabled colliders on the layers of mask.
+        public static IEnumerable<Collider> Colliders(int mask)
         {
             foreach (Component c in Engine.components)
-                if (c is Collider col && !c.destroyed && col.enabled && c.gameObject.IsLive && c.gameObject.activeInHierarchy)
+                if (c is Collider col && ((1 << c.go.layer) & mask) != 0 && !c.destroyed && col.enabled && c.go.IsLive && c.go.activeInHierarchy)
                     yield return col;
         }
 
@@ -44,27 +45,41 @@ namespace UnityEngine
             List<Collider> all = Live<Collider>();
             int n = all.Count;
             var shapes = new Shape[n];
-            var bounds = new Bounds[n];
+            var lo = new Vector3[n];
+            var hi = new Vector3[n];
             var bodies = new Rigidbody[n];
+            var hasBody = new bool[n];
+            var ready = new bool[n];
             for (int i = 0; i < n; i++)
             {
-                shapes[i] = all[i].GetShape();
-                bounds[i] = Geo.BoundsOf(shapes[i]);
                 bodies[i] = all[i].attachedRigidbody;
+                hasBody[i] = bodies[i] is not null || all[i] is CharacterController;
+            }
+            void Prep(int i)
+            {
+                if (ready[i]) return;
+                ready[i] = true;
+                shapes[i] = all[i].GetShape();
+                Bounds b = Geo.BoundsOf(shapes[i]);
+                lo[i] = b.min;
+                hi[i] = b.max;
             }
             var now = new HashSet<(int, int)>();
             var enters = new List<(Collider, Collider)>();
             for (int i = 0; i < n; i++)
             {
                 Collider a = all[i];
-                bool aBody = bodies[i] != null || a is CharacterController;
-                for (int j = i + 1; j < n; j++)
+                if (!a.isTrigger) continue;
+                Prep(i);
+                for (int j = 0; j < n; j++)
                 {
+                    if (j == i || (!hasBody[i] && !hasBody[j])) continue;
                     Collider b = all[j];
-                    if (!a.isTrigger && !b.isTrigger) continue;
-                    if (!aBody && bodies[j] == null && b is not CharacterController) continue;
-                    if (a.gameObject == b.gameObject || (bodies[i] != null && bodies[i] == bodies[j])) continue;
-                    if (!bounds[i].Intersects(bounds[j]) || !Geo.Overlap(shapes[i], shapes[j])) continue;
+                    if ((b.isTrigger && j < i) || ReferenceEquals(a.go, b.go) || (bodies[i] is not null && ReferenceEquals(bodies[i], bodies[j]))) continue;
+                    Prep(j);
+                    Vector3 l1 = lo[i], h1 = hi[i], l2 = lo[j], h2 = hi[j];
+                    if (l1.x > h2.x || l2.x > h1.x || l1.y > h2.y || l2.y > h1.y || l1.z > h2.z || l2.z > h1.z) continue;
+                    if (!Geo.Overlap(shapes[i], shapes[j])) continue;
                     var key = a.serial < b.serial ? (a.serial, b.serial) : (b.serial, a.serial);
                     now.Add(key);
                     if (!touching.ContainsKey(key))

@@ -24,8 +24,8 @@ namespace UnityEngine
         public bool useGravity = true;
         public RigidbodyConstraints constraints;
         public CollisionDetectionMode collisionDetectionMode;
-        public Vector3 linearVelocity;
-        public Vector3 angularVelocity;
+        [NonSerialized] public Vector3 linearVelocity;
+        [NonSerialized] public Vector3 angularVelocity;
 
         public Vector3 position { get => transform.position; set => transform.position = value; }
         public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }

@@ -1,0 +1,60 @@
+// Prints what the screen shows, for the `state` command.
+using System.IO;
+using System.Linq;
+using TMPro;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Object = UnityEngine.Object;
+
+public static class StateReport
+{
+    static bool Shown(string name) => GameObject.Find(name) is GameObject go && go.activeInHierarchy;
+
+    static string Text(string path)
+    {
+        GameObject go = GameObject.Find(path);
+        return go != null && go.activeInHierarchy ? go.GetComponent<TMP_Text>().text : null;
+    }
+
+    public static void Print(TextWriter o)
+    {
+        GameManager gm = GameManager.Instance;
+        if (gm == null)
+        {
+            o.WriteLine("no game");
+            return;
+        }
+        Scene boss = SceneManager.GetSceneByName("Boss");
+        bool combat = boss.IsValid() && boss.GetRootGameObjects()[0].activeSelf;
+        o.WriteLine($"round {gm.CurrentRound} phase {(combat ? "combat" : gm.RoundStarted ? "round" : "build")}" +
+            $"{(Shown("LoadingScreen") ? " loading" : "")}");
+        ServiceLocator sl = ServiceLocator.Instance;
+        UIPage page = ((System.Collections.Generic.List<UIPage>)B.Get(Find<BuildingUIService>(), "pages")).FirstOrDefault(p => p.page.activeSelf);
+        o.WriteLine($"page {page?.name ?? "none"}");
+        foreach (string panel in new[] { "ConfirmationDialog/Message", "Notification/Text", "Tutorial/Text", "Dialog/Line", "GainedPanel/Souls" })
+            if (Text("Canvas/" + panel) is string t) o.WriteLine($"{panel.Split('/')[0]}: {t}");
+        ResourcesService res = Find<ResourcesService>();
+        LevelService lvl = Find<LevelService>();
+        o.Write($"souls {res.Souls} heroic {res.HeroicSouls} gold {res.Gold}");
+        o.WriteLine(lvl != null ? $" level {lvl.Level} xp {lvl.currentXp}/{lvl.currentXpToLevelUp} points {lvl.availableSkillPoints}" : "");
+        foreach (AudioSource music in Object.FindObjectsByType<AudioSource>(FindObjectsSortMode.None).Where(a => a.isPlaying && a.loop))
+            o.WriteLine($"music {music.clip.name} volume {music.volume:0.00}");
+        BuildingStateService bs = sl.AccessService<BuildingStateService>();
+        if (bs != null) o.WriteLine($"mode {bs.currentMode?.GetType().Name ?? "none"}" +
+            $"{(BuildingSystem.Instance.placingObject != null ? " holding " + BuildingSystem.Instance.placingObject.name : "")}");
+        RoomGraphService graph = sl.AccessService<RoomGraphService>();
+        if (graph != null)
+        {
+            foreach (RoomNode room in graph.Rooms)
+            {
+                Transform t = room.PlaceableObject.transform;
+                Vector3Int cell = BuildingSystem.Instance.gridLayout.WorldToCell(t.position);
+                string links = string.Join(",", room.ConnectedRooms.Select(r => r.PlaceableObject.name));
+                string slots = string.Join(" ", room.RoomData.slots.Select(s => $"L{s.level}:{(s.isOccupied ? s.slotComponent.name : "free")}"));
+                o.WriteLine($"room {room.PlaceableObject.name} {room.PlaceableObject.buildingType} cell ({cell.x},{cell.y}) yaw {t.eulerAngles.y:0} links [{links}] slots [{slots}]");
+            }
+        }
+    }
+
+    static T Find<T>() where T : Component => Object.FindObjectsByType<T>(FindObjectsSortMode.None).FirstOrDefault();
+}
