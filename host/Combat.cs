@@ -11,6 +11,11 @@ public static partial class Content
         return new List<GuildSO> { B.Asset<GuildSO>("Guild", "guildName", "Guild", "waves", new List<Wave> { wave }, "spawnChances", new List<ClassSpawnChance>()) };
     }
 
+    public static List<BaseSkill> Skills()
+    {
+        return new List<BaseSkill>();
+    }
+
     public static ComponentsDatabaseSO Components()
     {
         return B.Asset<ComponentsDatabaseSO>("Components");

@@ -67,6 +67,15 @@ public static partial class Scenes
         services.AddComponent<HeroGroupService>();
         B.Add<GuildService>(services, "guilds", Content.Guilds());
         services.AddComponent<InventoryService>();
+        GameObject tree = Ui("SkillTree", canvas, false);
+        Button skill = null;
+        GameObject.BuildPrefabs(() =>
+        {
+            skill = Btn("Skill", null);
+            B.Add<SkillTreeBtn>(skill.gameObject, "label", skill.GetComponentInChildren<TMP_Text>());
+        });
+        B.Add<LevelService>(services, "skillTree", B.Add<SkillTreePool>(tree, "skillsContainer", Ui("Skills", tree).transform,
+            "skillPrefab", skill.gameObject, "availableSkills", Content.Skills()));
 
         B.Add<GameManager>(B.Go("GameManager", root), "builderScene", "Builder", "bossScene", "Boss", "soulsOnLost", 0,
             "loadingScreen", loading, "loadingBar", bar, "builderMusic", Music(root, "builder"),

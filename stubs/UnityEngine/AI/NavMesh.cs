@@ -1,7 +1,4 @@
 // Stand-in for UnityEngine.AI (NavMesh, NavMeshAgent, NavMeshPath, NavMeshHit) and Unity.AI.Navigation.NavMeshSurface (Unity AI navigation package), written for this project.
-using System.Collections.Generic;
-using UnityEngine;
-
 namespace UnityEngine.AI
 {
     public enum NavMeshPathStatus { PathComplete, PathPartial, PathInvalid }
@@ -10,14 +7,12 @@ namespace UnityEngine.AI
     {
         public Vector3[] corners { get; internal set; } = new Vector3[0];
         public NavMeshPathStatus status { get; internal set; } = NavMeshPathStatus.PathInvalid;
-        public void ClearCorners() { corners = new Vector3[0]; status = NavMeshPathStatus.PathInvalid; }
     }
 
     public struct NavMeshHit
     {
-        public Vector3 position, normal;
+        public Vector3 position;
         public float distance;
-        public int mask;
         public bool hit;
     }
 
@@ -35,15 +30,15 @@ namespace UnityEngine.AI
 
         public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, int areaMask)
         {
-            hit = new NavMeshHit { position = sourcePosition, normal = Vector3.up, mask = 1, hit = true };
+            hit = new NavMeshHit { position = sourcePosition, hit = true };
             return true;
         }
     }
 
     public class NavMeshAgent : Behaviour
     {
-        public float speed = 3.5f, angularSpeed = 120f, acceleration = 8f, stoppingDistance, radius = 0.5f, height = 2f, baseOffset;
-        public bool autoBraking = true, updateRotation = true, autoRepath = true;
+        public float speed = 3.5f, angularSpeed = 120f, acceleration = 8f, stoppingDistance, radius = 0.5f, height = 2f;
+        public bool autoBraking = true, updateRotation = true;
         public int avoidancePriority = 50, areaMask = NavMesh.AllAreas;
 
         [System.NonSerialized] bool pathSet, stopped;
@@ -57,7 +52,6 @@ namespace UnityEngine.AI
         public Vector3 velocity { get => isActiveAndEnabled ? vel : Vector3.zero; set => vel = value; }
         // Distance on the ground plane, as the agent walks.
         public float remainingDistance => hasPath ? Flat(dest - transform.position).magnitude : 0f;
-        public NavMeshPathStatus pathStatus => NavMeshPathStatus.PathComplete;
 
         public NavMeshPath path
         {
@@ -122,6 +116,8 @@ namespace UnityEngine.AI
 
 namespace Unity.AI.Navigation
 {
+    using UnityEngine;
+
     public class NavMeshSurface : MonoBehaviour
     {
         public int BuildCount { get; private set; }

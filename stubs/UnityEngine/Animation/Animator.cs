@@ -49,28 +49,22 @@ namespace UnityEngine
         Dictionary<int, bool> Bools => bools ??= new Dictionary<int, bool>();
 
         public void SetBool(string name, bool value) => Bools[StringToHash(name)] = value;
-        public void SetBool(int id, bool value) => Bools[id] = value;
-        public bool GetBool(string name) => GetBool(StringToHash(name));
-        public bool GetBool(int id) => Bools.TryGetValue(id, out bool v) && v;
+        public bool GetBool(string name) => Bools.TryGetValue(StringToHash(name), out bool v) && v;
         public void SetInteger(string name, int value) => Ints[StringToHash(name)] = value;
-        public void SetInteger(int id, int value) => Ints[id] = value;
-        public int GetInteger(string name) => GetInteger(StringToHash(name));
-        public int GetInteger(int id) => Ints.TryGetValue(id, out int v) ? v : 0;
+        public int GetInteger(string name) => Ints.TryGetValue(StringToHash(name), out int v) ? v : 0;
         public void SetFloat(string name, float value) => Floats[StringToHash(name)] = value;
-        public void SetFloat(int id, float value) => Floats[id] = value;
-        public float GetFloat(string name) => GetFloat(StringToHash(name));
-        public float GetFloat(int id) => Floats.TryGetValue(id, out float v) ? v : 0f;
-        public void SetFloat(string name, float value, float dampTime, float deltaTime) => SetFloat(StringToHash(name), value, dampTime, deltaTime);
-        public void SetFloat(int id, float value, float dampTime, float deltaTime)
+        public float GetFloat(string name) => Floats.TryGetValue(StringToHash(name), out float v) ? v : 0f;
+        // Damped: moves toward value with time constant dampTime.
+        public void SetFloat(string name, float value, float dampTime, float deltaTime)
         {
-            float c = GetFloat(id);
-            Floats[id] = dampTime <= 0f ? value : c + (value - c) * (1f - Mathf.Pow(2.718281828f, -deltaTime / dampTime));
+            float c = GetFloat(name);
+            SetFloat(name, dampTime <= 0f ? value : c + (value - c) * (1f - Mathf.Pow(2.718281828f, -deltaTime / dampTime)));
         }
 
         // A trigger enters the state of that name when there is one (consumed); otherwise it stays set.
-        public void SetTrigger(string name) => SetTrigger(StringToHash(name));
-        public void SetTrigger(int id)
+        public void SetTrigger(string name)
         {
+            int id = StringToHash(name);
             Bools[id] = true;
             AnimatorStateDef s = m_Controller?.FindState(id);
             if (s == null || !isActiveAndEnabled) return;
@@ -78,13 +72,11 @@ namespace UnityEngine
             Enter(s, 0f);
         }
         public void ResetTrigger(string name) => Bools[StringToHash(name)] = false;
-        public void ResetTrigger(int id) => Bools[id] = false;
 
         // Playing the current state again without a time keeps it running, as Unity does.
-        public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) => Play(StringToHash(stateName), layer, normalizedTime);
-        public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity)
+        public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)
         {
-            AnimatorStateDef s = m_Controller?.FindState(stateNameHash);
+            AnimatorStateDef s = m_Controller?.FindState(stateName);
             if (s == null || !isActiveAndEnabled) return;
             bool keep = float.IsNegativeInfinity(normalizedTime);
             if (keep && s == cur) return;
@@ -110,7 +102,6 @@ namespace UnityEngine
             Init();
             return Info(cur);
         }
-        public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) => default;
 
         public T GetBehaviour<T>() where T : StateMachineBehaviour
         {
@@ -129,7 +120,7 @@ namespace UnityEngine
         AnimatorStateInfo Info(AnimatorStateDef s) => s == null ? default : new AnimatorStateInfo
         {
             name = s.name, shortNameHash = s.nameHash, fullPathHash = StringToHash("Base Layer." + s.name),
-            normalizedTime = s.length > 0f ? time / s.length : 1f, length = s.length, speed = speed, loop = s.loop
+            normalizedTime = s.length > 0f ? time / s.length : 1f, length = s.length
         };
 
         // Each animator gets its own copies of the states' behaviours.

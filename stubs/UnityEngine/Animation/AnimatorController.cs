@@ -76,10 +76,8 @@ namespace UnityEngine
     {
         internal string name;
         public int shortNameHash, fullPathHash;
-        public float normalizedTime, length, speed;
-        public bool loop;
+        public float normalizedTime, length;
 
-        public int nameHash => shortNameHash;
         // Matches the state's name, or its full path on the base layer.
         public bool IsName(string name) => this.name != null && (name == this.name || name == "Base Layer." + this.name);
     }

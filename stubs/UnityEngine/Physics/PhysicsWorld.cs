@@ -145,13 +145,6 @@ namespace UnityEngine
                 if (ReferenceEquals(p, over)) Send(p, "OnMouseUpAsButton");
             }
         }
-
-        // Forget every touching pair and pointer target (a new game in the same process).
-        public static void Reset()
-        {
-            touching.Clear();
-            hovered = pressed = null;
-        }
     }
 
     public static partial class Engine

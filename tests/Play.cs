@@ -1,0 +1,25 @@
+using System;
+using System.IO;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// Runs the start as a player would: the scene name, a seed and typed commands; returns what was printed.
+public static class Play
+{
+    public static string Run(string scene, string commands, int seed = 1)
+    {
+        TextWriter console = Console.Out;
+        StringWriter output = new StringWriter();
+        Console.SetOut(output);
+        try
+        {
+            Host.Run(new[] { scene, seed.ToString() }, new StringReader(commands), output);
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
+        return output.ToString();
+    }
+}
