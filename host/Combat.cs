@@ -1,24 +1,19 @@
-// What the combat prefabs and assets would hold, built in code: the player, guilds, units and traps.
+// What the boss-combat prefabs and assets would hold, built in code: the player and its skills.
 using System.Collections.Generic;
 using Unity.Cinemachine;
 using UnityEngine;
 
 public static partial class Content
 {
-    public static List<GuildSO> Guilds()
-    {
-        var wave = new Wave { heroes = new List<HeroDataSO>() };
-        return new List<GuildSO> { B.Asset<GuildSO>("Guild", "guildName", "Guild", "waves", new List<Wave> { wave }, "spawnChances", new List<ClassSpawnChance>()) };
-    }
-
     public static List<BaseSkill> Skills()
     {
         return new List<BaseSkill>();
     }
 
-    public static ComponentsDatabaseSO Components()
+    // The enemy AI graphs, one per hero class or enemy script, named as HeroGenerator looks them up.
+    public static List<FSMGraph_SO> FSMs()
     {
-        return B.Asset<ComponentsDatabaseSO>("Components");
+        return new List<FSMGraph_SO>();
     }
 
     public static GameObject Player(GameObject root)

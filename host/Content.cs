@@ -66,7 +66,8 @@ public static partial class Content
         (Vector3 position, float yaw)[] doors, (Vector3 position, int level)[] slots)
     {
         GameObject room = B.Go(name);
-        B.Add<BoxCollider>(room, "center", new Vector3(0, 1, 0), "size", new Vector3(width, 2, depth));
+        // The footprint box is flat, so the pointer reaches the units standing in the room.
+        B.Add<BoxCollider>(room, "center", new Vector3(0, 0.05f, 0), "size", new Vector3(width, 0.1f, depth));
         GameObject model = B.Go("Model", room);
         GameObject floor = Renderer("Floor", model, Vector3.zero, new Vector3(width, 0.1f, depth), Floor, true);
         GameObject doorContainer = B.Go("Doors", room);
@@ -80,10 +81,10 @@ public static partial class Content
         var slotList = new List<Slot>();
         foreach (var (position, level) in slots)
         {
-            GameObject slotObject = B.Go("Slot", room, position + new Vector3(0, 0.1f, 0));
+            GameObject slotObject = B.Go("Slot", room, position + new Vector3(0, 0.04f, 0));
             slotObject.layer = Slot;
             Renderer("Effect", slotObject, Vector3.zero, new Vector3(1, 0.05f, 1)).SetActive(false);
-            B.Add<BoxCollider>(slotObject, "size", new Vector3(1, 0.2f, 1));
+            B.Add<BoxCollider>(slotObject, "size", new Vector3(1, 0.1f, 1));
             slotList.Add(B.Add<Slot>(slotObject, "level", level,
                 "levelColors", B.Arr(Color.white, Color.green, Color.cyan, Color.red)));
         }

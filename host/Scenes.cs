@@ -16,6 +16,8 @@ public static partial class Scenes
         SceneManager.RegisterScene("Main", MainScene);
         SceneManager.RegisterScene("Builder", Builder);
         SceneManager.RegisterScene("Boss", Boss);
+        SceneManager.RegisterScene("Credits", Credits);
+        SceneManager.RegisterScene("RoomBuilder", RoomBuilder);
     }
 
     // UI pieces: objects with a RectTransform, texts, buttons.

@@ -54,6 +54,24 @@ public static class StateReport
                 o.WriteLine($"room {room.PlaceableObject.name} {room.PlaceableObject.buildingType} cell ({cell.x},{cell.y}) yaw {t.eulerAngles.y:0} links [{links}] slots [{slots}]");
             }
         }
+        Actors(o);
+    }
+
+    static void Actors(TextWriter o)
+    {
+        HeroGroupService group = ServiceLocator.Instance.AccessService<HeroGroupService>();
+        foreach (GameObject hero in group.currentGroupInstances)
+        {
+            if (hero == null) continue;
+            Hero h = hero.GetComponent<Hero>();
+            Enemy e = hero.GetComponent<Enemy>();
+            Vector3 p = hero.transform.position;
+            string state = e != null && e.enabled ? $"enemy hp {e.Health?.HP}" : $"hp {h.Stats.health}/{h.Stats.maxHealth} mana {h.Stats.mana:0}";
+            o.WriteLine($"hero {h.heroClass} {state} at ({p.x:0.0},{p.z:0.0})");
+        }
+        Player player = Find<Player>();
+        if (player != null && player.gameObject.activeInHierarchy)
+            o.WriteLine($"player hp {player.Health.HP}/{player.Health.MaxHP} stamina {player.PlayerStats.Stamina:0}");
     }
 
     static T Find<T>() where T : Component => Object.FindObjectsByType<T>(FindObjectsSortMode.None).FirstOrDefault();

@@ -9,7 +9,7 @@ public class PlayerCamera : MonoBehaviour
 
     private Vector3 offset;
 
-    private void Awake()
+    private void Start()
     {
         if (target != null) offset = transform.position - target.position;
     }

@@ -58,7 +58,7 @@ namespace UnityEngine
         static bool IsList(Type t) => t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>);
         static Type ElementOf(Type t) => t.IsArray ? t.GetElementType() : t.GetGenericArguments()[0];
 
-        static object New(Type t)
+        internal static object New(Type t)
         {
             if (t.IsValueType) return Activator.CreateInstance(t);
             return t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null

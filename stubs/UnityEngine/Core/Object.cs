@@ -97,7 +97,7 @@ namespace UnityEngine
         // Assets get no messages: host-built assets and their copies only hold data.
         public static ScriptableObject CreateInstance(Type type)
         {
-            var so = (ScriptableObject)Activator.CreateInstance(type, true);
+            var so = (ScriptableObject)Cloner.New(type);
             so.name = "";
             Cloner.Normalize(so);
             return so;
