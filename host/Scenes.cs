@@ -79,7 +79,7 @@ public static partial class Scenes
         B.Add<LevelService>(services, "skillTree", B.Add<SkillTreePool>(tree, "skillsContainer", Ui("Skills", tree).transform,
             "skillPrefab", skill.gameObject, "availableSkills", Content.Skills()));
 
-        B.Add<GameManager>(B.Go("GameManager", root), "builderScene", "Builder", "bossScene", "Boss", "soulsOnLost", 0,
+        B.Add<GameManager>(B.Go("GameManager", root), "builderScene", "Builder", "bossScene", "Boss", "soulsOnLost", 0, "tutorialToTrigger", "",
             "loadingScreen", loading, "loadingBar", bar, "builderMusic", Music(root, "builder"),
             "simulationMusic", Music(root, "simulation"), "combatMusic", Music(root, "combat"));
         BuildingUi(services, canvas);

@@ -31,8 +31,13 @@ public static class StateReport
         ServiceLocator sl = ServiceLocator.Instance;
         UIPage page = ((System.Collections.Generic.List<UIPage>)B.Get(Find<BuildingUIService>(), "pages")).FirstOrDefault(p => p.page.activeSelf);
         o.WriteLine($"page {page?.name ?? "none"}");
-        foreach (string panel in new[] { "ConfirmationDialog/Message", "Notification/Text", "Tutorial/Text", "Dialog/Line", "GainedPanel/Souls" })
-            if (Text("Canvas/" + panel) is string t) o.WriteLine($"{panel.Split('/')[0]}: {t}");
+        foreach (string panel in new[] { "ConfirmationDialog/Message", "Notification/Text", "Tutorial/Text" })
+            if (Text("Main/Canvas/" + panel) is string t) o.WriteLine($"{panel.Split('/')[0]}: {t}");
+        if (Text("Main/Canvas/Dialog/Line") is string line)
+            o.WriteLine($"Dialog: {Text("Main/Canvas/Dialog/Speaker")}: {line}{Buttons("Dialog/Choices")}");
+        if (Text("Main/Canvas/GainedPanel/Souls") is string souls)
+            o.WriteLine($"Gained: gold {Text("Main/Canvas/GainedPanel/Gold")} souls {souls} heroic {Text("Main/Canvas/GainedPanel/HeroicSouls")}");
+        if (Shown("Main/Canvas/SkillTree")) o.WriteLine($"SkillTree:{Buttons("SkillTree/Skills")}");
         ResourcesService res = Find<ResourcesService>();
         LevelService lvl = Find<LevelService>();
         o.Write($"souls {res.Souls} heroic {res.HeroicSouls} gold {res.Gold}");
@@ -73,6 +78,10 @@ public static class StateReport
         if (player != null && player.gameObject.activeInHierarchy)
             o.WriteLine($"player hp {player.Health.HP}/{player.Health.MaxHP} stamina {player.PlayerStats.Stamina:0}");
     }
+
+    // The active buttons under that canvas object, by name.
+    static string Buttons(string path) => GameObject.Find("Main/Canvas/" + path) is GameObject go
+        ? string.Concat(go.transform.Cast<Transform>().Where(t => t.gameObject.activeSelf).Select(t => t.GetComponentInChildren<TMP_Text>()?.text is string label && label != t.name ? $" [{t.name}: {label}]" : $" [{t.name}]")) : "";
 
     static T Find<T>() where T : Component => Object.FindObjectsByType<T>(FindObjectsSortMode.None).FirstOrDefault();
 }

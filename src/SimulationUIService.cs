@@ -53,8 +53,8 @@ public class SimulationUIService : BaseService
     private Action CreateEntry(ICombatSimulable entity, Sprite picture, Transform container)
     {
         GameObject entry = Instantiate(entryPrefab, container);
-        entry.GetComponentInChildren<Image>().sprite = picture;
-        Slider[] bars = entry.GetComponentsInChildren<Slider>();
+        entry.GetComponentInChildren<Image>(true).sprite = picture;
+        Slider[] bars = entry.GetComponentsInChildren<Slider>(true);
         Slider healthBar = bars[0];
         Slider manaBar = bars[1];
 
