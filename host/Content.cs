@@ -33,14 +33,14 @@ public static partial class Content
         GameObject.BuildPrefabs(() =>
         {
             BossRoom = RoomPrefab("BossRoom", BuildingType.Boss, 6, 6, 0, 0, typeof(BossRoomData),
-                new[] { (new Vector3(0, 0, -3), 180f), (new Vector3(-3, 0, 0), 270f) }, new (Vector3, int)[0]);
+                new[] { (new Vector3(0, 0, -3), 180f), (new Vector3(-3, 0, 0), 270f) }, new (Vector3, int, Vector2)[0]);
             EntranceRoom = RoomPrefab("Entrance", BuildingType.Entrance, 4, 4, 50, 25, typeof(EntranceRoomData),
-                new[] { (new Vector3(0, 0, 2), 0f) }, new[] { (new Vector3(-1, 0, -1), 0) });
+                new[] { (new Vector3(0, 0, 2), 0f) }, new[] { (new Vector3(-1.5f, 0, 1.5f), 0, Vector2.one) });
             Corridor = RoomPrefab("Corridor", BuildingType.Normal, 2, 4, 40, 20, typeof(RoomData),
-                new[] { (new Vector3(0, 0, 2), 0f), (new Vector3(0, 0, -2), 180f) }, new[] { (new Vector3(0, 0, 0), 1) });
+                new[] { (new Vector3(0, 0, 2), 0f), (new Vector3(0, 0, -2), 180f) }, new[] { (new Vector3(0.5f, 0, 0), 1, new Vector2(1, 2)) });
             Hall = RoomPrefab("Hall", BuildingType.Normal, 4, 6, 80, 40, typeof(RoomData),
                 new[] { (new Vector3(0, 0, 3), 0f), (new Vector3(2, 0, 0), 90f), (new Vector3(0, 0, -3), 180f) },
-                new[] { (new Vector3(-1, 0, -1.5f), 0), (new Vector3(1, 0, 1.5f), 2), (new Vector3(-1, 0, 1.5f), 3) });
+                new[] { (new Vector3(-1.5f, 0, -1.5f), 0, Vector2.one), (new Vector3(1.5f, 0, 1.5f), 2, Vector2.one), (new Vector3(-1, 0, 1.5f), 3, new Vector2(2, 1)) });
             var spawns = new List<Transform>();
             for (int i = 0; i < 4; i++)
                 spawns.Add(B.Go("Spawn" + i, EntranceRoom, new Vector3(i - 1.5f, 0, -1)).transform);
@@ -61,9 +61,10 @@ public static partial class Content
     }
 
     // A room: footprint box collider centred on the pivot, floor on the Floor layer, doors facing out
-    // (yaw 0 = +z), slots on the Slot layer with their effect as first child.
+    // (yaw 0 = +z), slots (centred on grid cells, width x depth in cells) on the Slot layer under "Slots", with
+    // their effect as first child.
     static GameObject RoomPrefab(string name, BuildingType type, int width, int depth, int buy, int sell, Type data,
-        (Vector3 position, float yaw)[] doors, (Vector3 position, int level)[] slots)
+        (Vector3 position, float yaw)[] doors, (Vector3 position, int level, Vector2 size)[] slots)
     {
         GameObject room = B.Go(name);
         // The footprint box is flat, so the pointer reaches the units standing in the room.
@@ -79,12 +80,13 @@ public static partial class Content
             doorList.Add(door.transform);
         }
         var slotList = new List<Slot>();
-        foreach (var (position, level) in slots)
+        GameObject slotContainer = B.Go("Slots", room);
+        foreach (var (position, level, size) in slots)
         {
-            GameObject slotObject = B.Go("Slot", room, position + new Vector3(0, 0.04f, 0));
+            GameObject slotObject = B.Go("Slot", slotContainer, position + new Vector3(0, 0.04f, 0));
             slotObject.layer = Slot;
-            Renderer("Effect", slotObject, Vector3.zero, new Vector3(1, 0.05f, 1)).SetActive(false);
-            B.Add<BoxCollider>(slotObject, "size", new Vector3(1, 0.1f, 1));
+            Renderer("Effect", slotObject, Vector3.zero, new Vector3(size.x, 0.05f, size.y)).SetActive(false);
+            B.Add<BoxCollider>(slotObject, "size", new Vector3(size.x, 0.1f, size.y));
             slotList.Add(B.Add<Slot>(slotObject, "level", level,
                 "levelColors", B.Arr(Color.white, Color.green, Color.cyan, Color.red)));
         }

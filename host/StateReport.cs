@@ -8,6 +8,9 @@ using Object = UnityEngine.Object;
 
 public static class StateReport
 {
+    static int reported;
+    static GameManager reportedGame;
+
     static bool Shown(string name) => GameObject.Find(name) is GameObject go && go.activeInHierarchy;
 
     static string Text(string path)
@@ -32,16 +35,23 @@ public static class StateReport
         UIPage page = ((System.Collections.Generic.List<UIPage>)B.Get(Find<BuildingUIService>(), "pages")).FirstOrDefault(p => p.page.activeSelf);
         o.WriteLine($"page {page?.name ?? "none"}");
         foreach (string panel in new[] { "ConfirmationDialog/Message", "Notification/Text", "Tutorial/Text", "Dialog/Line", "GainedPanel/Souls" })
-            if (Text("Canvas/" + panel) is string t) o.WriteLine($"{panel.Split('/')[0]}: {t}");
+            if (Text("Main/Canvas/" + panel) is string t) o.WriteLine($"{panel.Split('/')[0]}: {t}");
         ResourcesService res = Find<ResourcesService>();
         LevelService lvl = Find<LevelService>();
         o.Write($"souls {res.Souls} heroic {res.HeroicSouls} gold {res.Gold}");
         o.WriteLine(lvl != null ? $" level {lvl.Level} xp {lvl.currentXp}/{lvl.currentXpToLevelUp} points {lvl.availableSkillPoints}" : "");
         foreach (AudioSource music in Object.FindObjectsByType<AudioSource>(FindObjectsSortMode.None).Where(a => a.isPlaying && a.loop))
             o.WriteLine($"music {music.clip.name} volume {music.volume:0.00}");
+        // One-shot sounds since the last report.
+        if (!ReferenceEquals(reportedGame, gm)) reported = 0;
+        reportedGame = gm;
+        string sounds = string.Join(",", AudioSource.played.Skip(reported).Where(p => p.oneShot).Select(p => p.clip?.name));
+        reported = AudioSource.played.Count;
+        if (sounds != "") o.WriteLine($"sounds {sounds}");
         BuildingStateService bs = sl.AccessService<BuildingStateService>();
         if (bs != null) o.WriteLine($"mode {bs.currentMode?.GetType().Name ?? "none"}" +
-            $"{(BuildingSystem.Instance.placingObject != null ? " holding " + BuildingSystem.Instance.placingObject.name : "")}");
+            $"{(BuildingSystem.Instance.placingObject != null ? " holding " + BuildingSystem.Instance.placingObject.name : "")}" +
+            $"{(bs.currentMode is PlaceSlotsMode { placingComponent: GameObject held } ? $" holding {held.name} yaw {held.transform.eulerAngles.y:0} tint {Tint(held)}" : "")}");
         RoomGraphService graph = sl.AccessService<RoomGraphService>();
         if (graph != null)
         {
@@ -50,7 +60,7 @@ public static class StateReport
                 Transform t = room.PlaceableObject.transform;
                 Vector3Int cell = BuildingSystem.Instance.gridLayout.WorldToCell(t.position);
                 string links = string.Join(",", room.ConnectedRooms.Select(r => r.PlaceableObject.name));
-                string slots = string.Join(" ", room.RoomData.slots.Select(s => $"L{s.level}:{(s.isOccupied ? s.slotComponent.name : "free")}"));
+                string slots = string.Join(" ", room.RoomData.slots.Select(s => $"L{s.level}:{(s.isOccupied ? s.slotComponent.name : "free")}{(s.transform.GetChild(0).gameObject.activeSelf ? "(glow)" : "")}"));
                 o.WriteLine($"room {room.PlaceableObject.name} {room.PlaceableObject.buildingType} cell ({cell.x},{cell.y}) yaw {t.eulerAngles.y:0} links [{links}] slots [{slots}]");
             }
         }
@@ -72,6 +82,12 @@ public static class StateReport
         Player player = Find<Player>();
         if (player != null && player.gameObject.activeInHierarchy)
             o.WriteLine($"player hp {player.Health.HP}/{player.Health.MaxHP} stamina {player.PlayerStats.Stamina:0}");
+    }
+
+    static string Tint(GameObject held)
+    {
+        Color c = held.GetComponent<TransparentController>().rend.material.color;
+        return c.r > 0.5f ? (c.g > 0.5f ? "white" : "red") : c.g > 0.5f ? "green" : "other";
     }
 
     static T Find<T>() where T : Component => Object.FindObjectsByType<T>(FindObjectsSortMode.None).FirstOrDefault();
