@@ -162,6 +162,7 @@ public class PlaceSlotsMode : IBuildingMode
                     transparentController.SetOriginal();
                     placingComponent.GetComponent<Collider>().enabled = true;
                     selectedSlot.AssignToSlot(slotComponent, placingComponent);
+                    selectedSlot.RefreshEffect();
                     SlotController sc = placingComponent.GetComponent<SlotController>();
                     // Cleared before StartPlacingComponent so the placed object is not destroyed
                     // as a leftover ghost.
