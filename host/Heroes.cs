@@ -12,18 +12,18 @@ public static partial class Content
     public static Dictionary<HeroClasses, HeroDataSO> HeroData;
     public static HeroDataSO BossData;
 
-    // health, speed, damage, defense, exploration, attack range; a ranged class attacks from afar.
+    // health, speed (whole: stats are rounded up), damage, defense, exploration, attack range; a ranged class attacks from afar.
     static readonly Dictionary<HeroClasses, (int hp, float speed, int damage, int defense, int exploration, float range)> ClassStats = new()
     {
-        [HeroClasses.Archer] = (60, 1.2f, 12, 2, 50, 6f),
-        [HeroClasses.Fighter] = (90, 1f, 14, 4, 40, 2f),
-        [HeroClasses.Hunter] = (70, 1.3f, 13, 3, 70, 6f),
-        [HeroClasses.Knight] = (120, 0.8f, 12, 8, 30, 2f),
-        [HeroClasses.Mage] = (50, 1f, 16, 1, 45, 6f),
-        [HeroClasses.Rogue] = (65, 1.6f, 12, 2, 90, 2f),
-        [HeroClasses.Cleric] = (70, 1f, 10, 3, 50, 5f),
-        [HeroClasses.Swordsman] = (85, 1.2f, 15, 4, 40, 2f),
-        [HeroClasses.Warlock] = (55, 1f, 18, 1, 45, 6f),
+        [HeroClasses.Archer] = (28, 2, 6, 1, 50, 6f),
+        [HeroClasses.Fighter] = (35, 2, 7, 2, 40, 2f),
+        [HeroClasses.Hunter] = (30, 2, 7, 1, 70, 6f),
+        [HeroClasses.Knight] = (45, 1, 7, 3, 30, 2f),
+        [HeroClasses.Mage] = (22, 1, 9, 0, 45, 6f),
+        [HeroClasses.Rogue] = (26, 3, 5, 1, 90, 2f),
+        [HeroClasses.Cleric] = (30, 1, 5, 1, 50, 5f),
+        [HeroClasses.Swordsman] = (34, 2, 8, 2, 40, 2f),
+        [HeroClasses.Warlock] = (24, 1, 10, 0, 45, 6f),
     };
 
     public static List<GuildSO> Guilds()
@@ -161,7 +161,7 @@ public static partial class Content
             heroClasses.Add(Nested("HeroClass", "classContainer", container, "heroData", HeroData[c],
                 "simulationProjectile", HeroDataSO.IsArcher(c) ? arrow : ranged ? spell : null));
         }
-        BossData = HeroAsset("Sir Gravemourn", HeroClasses.Knight, "Boss", 300, 1f, 25, 10, 100, 2f,
+        BossData = HeroAsset("Sir Gravemourn", HeroClasses.Knight, "Boss", 200, 2f, 15, 5, 100, 2f,
             new HeroDrops { soulsOnDeath = 150, heroicSoulsOnDeath = 5, xpOnDeath = 100, goldOnDeath = 50 }, bolt);
 
         B.Add<WeaponAnimController>(hero, "weapon", weapon);

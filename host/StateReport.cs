@@ -81,9 +81,12 @@ public static class StateReport
             Hero h = hero.GetComponent<Hero>();
             Enemy e = hero.GetComponent<Enemy>();
             Vector3 p = hero.transform.position;
-            string state = e != null && e.enabled ? $"enemy hp {e.Health?.HP}" : $"hp {h.Stats.health}/{h.Stats.maxHealth} mana {h.Stats.mana:0}";
+            string state = e != null && e.enabled ? $"enemy hp {e.Health?.HP}" : $"hp {h.Stats.health}/{h.Stats.maxHealth} mana {h.Stats.mana:0} speed {h.Stats.speed:0}";
             o.WriteLine($"hero {h.heroClass} {state} at ({p.x:0.0},{p.z:0.0})");
         }
+        if (GameManager.Instance.RoundStarted)
+            foreach (UnitController u in Object.FindObjectsByType<UnitController>(FindObjectsInactive.Include, FindObjectsSortMode.None))
+                o.WriteLine($"unit {u.slotData.name} {(u.IsDead ? "dead" : $"hp {u.Stats.health}/{u.Stats.maxHealth} mana {u.Stats.mana:0}")}");
         Player player = Find<Player>();
         if (player != null && player.gameObject.activeInHierarchy)
             o.WriteLine($"player hp {player.Health.HP}/{player.Health.MaxHP} stamina {player.PlayerStats.Stamina:0}");
