@@ -3,6 +3,7 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using TMPro;
 using UnityEngine;
 using UnityEngine.InputSystem;
@@ -33,6 +34,13 @@ public static class Host
     public static bool Start(string scene, int seed, TextWriter output)
     {
         Engine.Reset();
+        // The game's static events keep no handlers from an earlier start in the same process.
+        foreach (Type t in typeof(IEvent).Assembly.GetTypes().Where(t => typeof(IEvent).IsAssignableFrom(t) && t.IsValueType))
+        {
+            Type events = typeof(GameEvents<>).MakeGenericType(t);
+            events.GetField("OnEventRaised", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+            ((System.Collections.IDictionary)events.GetField("_noArgWrappers", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
+        }
         UnityEngine.Random.InitState(seed);
         Content.Layers();
         Scenes.Register();

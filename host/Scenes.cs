@@ -68,7 +68,8 @@ public static partial class Scenes
         B.Add<ResourcesService>(services, "initialSouls", 200, "initialGold", 0, "initialHeroicSouls", 0);
         services.AddComponent<HeroGroupService>();
         B.Add<GuildService>(services, "guilds", Content.Guilds());
-        services.AddComponent<InventoryService>();
+        List<BaseSkill> skills = Content.Skills();
+        Content.Equip(services.AddComponent<InventoryService>(), skills);
         GameObject tree = Ui("SkillTree", canvas, false);
         Button skill = null;
         GameObject.BuildPrefabs(() =>
@@ -77,13 +78,16 @@ public static partial class Scenes
             B.Add<SkillTreeBtn>(skill.gameObject, "label", skill.GetComponentInChildren<TMP_Text>());
         });
         B.Add<LevelService>(services, "skillTree", B.Add<SkillTreePool>(tree, "skillsContainer", Ui("Skills", tree).transform,
-            "skillPrefab", skill.gameObject, "availableSkills", Content.Skills()));
+            "skillPrefab", skill.gameObject, "availableSkills", skills));
 
         B.Add<GameManager>(B.Go("GameManager", root), "builderScene", "Builder", "bossScene", "Boss", "soulsOnLost", 0,
             "loadingScreen", loading, "loadingBar", bar, "builderMusic", Music(root, "builder"),
             "simulationMusic", Music(root, "simulation"), "combatMusic", Music(root, "combat"));
         BuildingUi(services, canvas);
         MessagesUi(services, canvas);
+        GameObject lost = Ui("LostPage", canvas, false);
+        Text("Text", lost, "You have fallen. The guild will come back.");
+        B.Add<CombatLostPage>(canvas, "page", lost, "respawnButton", Btn("Respawn", lost));
         PauseUi(root, canvas);
     }
 

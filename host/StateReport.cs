@@ -31,7 +31,7 @@ public static class StateReport
         ServiceLocator sl = ServiceLocator.Instance;
         UIPage page = ((System.Collections.Generic.List<UIPage>)B.Get(Find<BuildingUIService>(), "pages")).FirstOrDefault(p => p.page.activeSelf);
         o.WriteLine($"page {page?.name ?? "none"}");
-        foreach (string panel in new[] { "ConfirmationDialog/Message", "Notification/Text", "Tutorial/Text", "Dialog/Line", "GainedPanel/Souls" })
+        foreach (string panel in new[] { "ConfirmationDialog/Message", "Notification/Text", "Tutorial/Text", "Dialog/Line", "GainedPanel/Souls", "LostPage/Text" })
             if (Text("Canvas/" + panel) is string t) o.WriteLine($"{panel.Split('/')[0]}: {t}");
         ResourcesService res = Find<ResourcesService>();
         LevelService lvl = Find<LevelService>();
@@ -66,13 +66,21 @@ public static class StateReport
             Hero h = hero.GetComponent<Hero>();
             Enemy e = hero.GetComponent<Enemy>();
             Vector3 p = hero.transform.position;
-            string state = e != null && e.enabled ? $"enemy hp {e.Health?.HP}" : $"hp {h.Stats.health}/{h.Stats.maxHealth} mana {h.Stats.mana:0}";
+            string state = e != null && e.enabled ? $"enemy hp {e.Health?.HP} {Ai(e)}" : $"hp {h.Stats.health}/{h.Stats.maxHealth} mana {h.Stats.mana:0}";
             o.WriteLine($"hero {h.heroClass} {state} at ({p.x:0.0},{p.z:0.0})");
         }
         Player player = Find<Player>();
         if (player != null && player.gameObject.activeInHierarchy)
-            o.WriteLine($"player hp {player.Health.HP}/{player.Health.MaxHP} stamina {player.PlayerStats.Stamina:0}");
+        {
+            Vector3 p = player.transform.position;
+            string locked = ((LockOnTarget)B.Get(player, "lockAbility")).IsTargeting() ? " locked" : "";
+            o.WriteLine($"player hp {player.Health.HP}/{player.Health.MaxHP} stamina {player.PlayerStats.Stamina:0} mana {player.PlayerStats.Mana:0}" +
+                $" at ({p.x:0.0},{p.z:0.0}) anim {player.GetComponent<Animator>().CurrentStateName}{locked}");
+        }
     }
+
+    // The enemy's FSM state and animation.
+    static string Ai(Enemy e) => $"state {e.fsm?.CurrentState?.GetType().Name.Replace("State", "") ?? "none"} anim {((Animator)B.Get(e, "animator"))?.CurrentStateName}";
 
     static T Find<T>() where T : Component => Object.FindObjectsByType<T>(FindObjectsSortMode.None).FirstOrDefault();
 }

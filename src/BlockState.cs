@@ -26,7 +26,7 @@ public class BlockState : State
     }
     public bool IsBlocking()
     {
-        if(UnityEngine.Time.time <= blockTime) return true;
+        if(UnityEngine.Time.time < blockTime) return true;
         return false;
     }
     public override void Exit()

@@ -224,9 +224,11 @@ namespace UnityEngine
             }
         }
 
-        // Runs a coroutine up to its next yield that waits; nested enumerators run in place.
+        // Runs a coroutine up to its next yield that waits; nested enumerators run in place. As in Unity, a
+        // coroutine that yields a nested one finishing at once (or one already done) goes on only next frame.
         internal static void Advance(Coroutine co)
         {
+            int pushed = int.MaxValue;
             while (!co.done)
             {
                 if (co.stack.Count == 0) { co.done = true; return; }
@@ -235,7 +237,13 @@ namespace UnityEngine
                 try { moved = top.MoveNext(); }
                 catch (Exception e) { Debug.LogException(e); co.done = true; return; }
                 if (co.done) return;
-                if (!moved) { co.stack.Pop(); continue; }
+                if (!moved)
+                {
+                    bool fresh = co.stack.Count >= pushed;
+                    co.stack.Pop();
+                    if (fresh && co.stack.Count > 0) { co.wait = null; co.frame = Time.frameCount; return; }
+                    continue;
+                }
                 object y = top.Current;
                 co.wait = y;
                 co.frame = Time.frameCount;
@@ -243,10 +251,10 @@ namespace UnityEngine
                 {
                     case WaitForSeconds w: co.until = Time.timeAsDouble + w.seconds; return;
                     case WaitForEndOfFrame _: if (inEndOfFrame) co.frame++; return;
-                    case Coroutine c: if (c.done) continue; return;
+                    case Coroutine c: if (c.done) co.wait = null; return;
                     case AsyncOperation op: if (op.isDone) continue; return;
                     case CustomYieldInstruction _: return;
-                    case IEnumerator e: co.stack.Push(e); continue;
+                    case IEnumerator e: co.stack.Push(e); pushed = Math.Min(pushed, co.stack.Count); continue;
                     default: return;
                 }
             }
