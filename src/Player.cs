@@ -66,7 +66,6 @@ public class Player : Character
         originalRotation = transform.rotation;
 
         characterController = GetComponent<CharacterController>();
-        inputs = new InputSystem_Actions();
         animations = new PlayerAnimations(GetComponent<Animator>(), this);
         inventory = ServiceLocator.Instance.AccessService<InventoryService>();
 
@@ -94,6 +93,7 @@ public class Player : Character
         // Reset before input is enabled, so a re-enabled player always starts from the spawn pose.
         transform.SetPositionAndRotation(originalPosition, originalRotation);
 
+        inputs = new InputSystem_Actions();
         inputs.Player.Enable();
 
         inputs.Player.Roll.performed += _ => TryDodge();

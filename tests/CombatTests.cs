@@ -41,6 +41,8 @@ public class CombatTests
 
     static string Pick(Enemy e) { try { return e.fsm.decisionTree.Run()?.name; } catch (Exception x) { return x.Message + " player " + (e.Player == null) + " enemy " + (B.Get(e.fsm.decisionTree.Root.child, "enemy") == null); } }
 
+    static string ScratchInput = File.ReadAllText("/tmp/scratch.txt");
+
     [Fact]
     public void Scratch()
     {
@@ -52,12 +54,7 @@ public class CombatTests
         SpawnHero(HeroClasses.Cleric, typeof(Cleric), new Vector3(2, 0, 0));
         B.Set(GameManager.Instance, "roundStarted", true);
         GameManager.Instance.StartBossCombat();
-        for (int i = 0; i < 12; i++)
-        {
-            Cmds(o, "wait 1\nstate");
-            foreach (var e in UnityEngine.Object.FindObjectsByType<Enemy>(FindObjectsSortMode.None))
-                o.WriteLine($"  {e.name} attacking {e.isAttacking} stunned {B.Get(e, "_isStunned")} co {Co(B.Get(e.fsm, "actionCoroutine"))} agent {e.agent.enabled} {e.agent.hasPath} radius {e.Stats.attackRadius} speed {e.Stats.speed} pick {Pick(e)} dist {(e.Player == null ? -1 : Vector3.Distance(e.transform.position, e.Player.transform.position))} blockT {(e.fsm.CurrentState is BlockState bs ? B.Get(bs, "blockTime") : "")} t {Time.time}");
-        }
+        Cmds(o, ScratchInput);
         log.WriteLine(o.ToString());
     }
 }
