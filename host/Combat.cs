@@ -92,6 +92,8 @@ public static partial class Content
     {
         var c = new RuntimeAnimatorController(boss ? "Boss" : "Hero");
         c.AddState("Locomotion", 1f, true).behaviours.Add(B.Asset<ResetAttack>("ResetAttack"));
+        // The attacks of the exploration (Hero), played by name.
+        foreach (string attack in new[] { "Sword Attack", "Bow Attack", "Magic Attack" }) c.AddState(attack, 0.5f);
         c.AddState("MeleeAttack", 0.9f).AddEvent(0.3f, "EnableWeapon").AddEvent(0.55f, "DisableWeapon");
         // A hit cuts a swing short, before its event that would switch the weapon off.
         c.AddState("Hit", 0.4f).AddEvent(0f, "DisableWeapon");

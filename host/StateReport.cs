@@ -8,6 +8,9 @@ using Object = UnityEngine.Object;
 
 public static class StateReport
 {
+    static int reported;
+    static GameManager reportedGame;
+
     static bool Shown(string name) => GameObject.Find(name) is GameObject go && go.activeInHierarchy;
 
     static string Text(string path)
@@ -31,17 +34,30 @@ public static class StateReport
         ServiceLocator sl = ServiceLocator.Instance;
         UIPage page = ((System.Collections.Generic.List<UIPage>)B.Get(Find<BuildingUIService>(), "pages")).FirstOrDefault(p => p.page.activeSelf);
         o.WriteLine($"page {page?.name ?? "none"}");
-        foreach (string panel in new[] { "ConfirmationDialog/Message", "Notification/Text", "Tutorial/Text", "Dialog/Line", "GainedPanel/Souls", "LostPage/Text" })
-            if (Text("Canvas/" + panel) is string t) o.WriteLine($"{panel.Split('/')[0]}: {t}");
+        foreach (string panel in new[] { "ConfirmationDialog/Message", "Notification/Text", "Tutorial/Text" })
+            if (Text("Main/Canvas/" + panel) is string t) o.WriteLine($"{panel.Split('/')[0]}: {t}");
+        if (Text("Main/Canvas/Dialog/Line") is string line)
+            o.WriteLine($"Dialog: {Text("Main/Canvas/Dialog/Speaker")}: {line}{Buttons("Dialog/Choices")}");
+        if (Text("Main/Canvas/GainedPanel/Souls") is string souls)
+            o.WriteLine($"Gained: gold {Text("Main/Canvas/GainedPanel/Gold")} souls {souls} heroic {Text("Main/Canvas/GainedPanel/HeroicSouls")}");
+        if (Text("Main/Canvas/LostPage/Text") is string lost) o.WriteLine($"Lost: {lost}{Buttons("LostPage")}");
+        if (Shown("Main/Canvas/SkillTree")) o.WriteLine($"SkillTree:{Buttons("SkillTree/Skills")}");
         ResourcesService res = Find<ResourcesService>();
         LevelService lvl = Find<LevelService>();
         o.Write($"souls {res.Souls} heroic {res.HeroicSouls} gold {res.Gold}");
         o.WriteLine(lvl != null ? $" level {lvl.Level} xp {lvl.currentXp}/{lvl.currentXpToLevelUp} points {lvl.availableSkillPoints}" : "");
         foreach (AudioSource music in Object.FindObjectsByType<AudioSource>(FindObjectsSortMode.None).Where(a => a.isPlaying && a.loop))
             o.WriteLine($"music {music.clip.name} volume {music.volume:0.00}");
+        // One-shot sounds since the last report.
+        if (!ReferenceEquals(reportedGame, gm)) reported = 0;
+        reportedGame = gm;
+        string sounds = string.Join(",", AudioSource.played.Skip(reported).Where(p => p.oneShot).Select(p => p.clip?.name));
+        reported = AudioSource.played.Count;
+        if (sounds != "") o.WriteLine($"sounds {sounds}");
         BuildingStateService bs = sl.AccessService<BuildingStateService>();
         if (bs != null) o.WriteLine($"mode {bs.currentMode?.GetType().Name ?? "none"}" +
-            $"{(BuildingSystem.Instance.placingObject != null ? " holding " + BuildingSystem.Instance.placingObject.name : "")}");
+            $"{(BuildingSystem.Instance.placingObject != null ? " holding " + BuildingSystem.Instance.placingObject.name : "")}" +
+            $"{(bs.currentMode is PlaceSlotsMode { placingComponent: GameObject held } ? $" holding {held.name} yaw {held.transform.eulerAngles.y:0} tint {Tint(held)}" : "")}");
         RoomGraphService graph = sl.AccessService<RoomGraphService>();
         if (graph != null)
         {
@@ -50,7 +66,7 @@ public static class StateReport
                 Transform t = room.PlaceableObject.transform;
                 Vector3Int cell = BuildingSystem.Instance.gridLayout.WorldToCell(t.position);
                 string links = string.Join(",", room.ConnectedRooms.Select(r => r.PlaceableObject.name));
-                string slots = string.Join(" ", room.RoomData.slots.Select(s => $"L{s.level}:{(s.isOccupied ? s.slotComponent.name : "free")}"));
+                string slots = string.Join(" ", room.RoomData.slots.Select(s => $"L{s.level}:{(s.isOccupied ? s.slotComponent.name : "free")}{(s.transform.GetChild(0).gameObject.activeSelf ? "(glow)" : "")}"));
                 o.WriteLine($"room {room.PlaceableObject.name} {room.PlaceableObject.buildingType} cell ({cell.x},{cell.y}) yaw {t.eulerAngles.y:0} links [{links}] slots [{slots}]");
             }
         }
@@ -81,6 +97,16 @@ public static class StateReport
 
     // The enemy's FSM state and animation.
     static string Ai(Enemy e) => $"state {e.fsm?.CurrentState?.GetType().Name.Replace("State", "") ?? "none"} anim {((Animator)B.Get(e, "animator"))?.CurrentStateName}";
+
+    // The active buttons under that canvas object, by name.
+    static string Buttons(string path) => GameObject.Find("Main/Canvas/" + path) is GameObject go
+        ? string.Concat(go.transform.Cast<Transform>().Where(t => t.gameObject.activeSelf).Select(t => t.GetComponentInChildren<TMP_Text>()?.text is string label && label != t.name ? $" [{t.name}: {label}]" : $" [{t.name}]")) : "";
+
+    static string Tint(GameObject held)
+    {
+        Color c = held.GetComponent<TransparentController>().rend.material.color;
+        return c.r > 0.5f ? (c.g > 0.5f ? "white" : "red") : c.g > 0.5f ? "green" : "other";
+    }
 
     static T Find<T>() where T : Component => Object.FindObjectsByType<T>(FindObjectsSortMode.None).FirstOrDefault();
 }
