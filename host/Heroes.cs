@@ -11,6 +11,7 @@ public static partial class Content
     public static GameObject HeroPrefab;
     public static Dictionary<HeroClasses, HeroDataSO> HeroData;
     public static HeroDataSO BossData;
+    static GameObject HealBolt;
 
     // health, speed (whole: stats are rounded up), damage, defense, exploration, attack range; a ranged class attacks from afar.
     static readonly Dictionary<HeroClasses, (int hp, float speed, int damage, int defense, int exploration, float range)> ClassStats = new()
@@ -82,8 +83,8 @@ public static partial class Content
         bool ranged = range > 2f;
         var stats = new SimulableStats { health = hp, maxHealth = hp, speed = speed, damage = damage, defense = defense,
             exploration = exploration, attackRange = range, detectionRange = 15f, maxMana = 100f };
-        var enemy = new EnemyStats { attackRadius = ranged ? 8f : 2f, attackDelay = 1f, attackTimes = 1, speed = 3.5f * speed,
-            damage = damage, pursuitThreshold = 4f, manaPerSecond = 2f, manaPerHit = 5f, manaPerAttack = 5f, projectilePrefab = ranged ? projectile : null };
+        EnemyStats enemy = CombatStats(c, projectile, HealBolt);
+        enemy.speed *= speed;
         return B.Asset<HeroDataSO>(name, "heroClass", c, "heroName", name, "prefab", HeroPrefab, "heroStats", stats, "heroDrops", drops,
             "enemyStats", enemy, "enemyScriptToAttach", script);
     }
@@ -114,24 +115,15 @@ public static partial class Content
         GameObject bolt = Renderer("EnemyBolt", null, Vector3.zero, new Vector3(0.2f, 0.2f, 0.4f));
         B.Add<SphereCollider>(bolt, "radius", 0.2f, "isTrigger", true);
         B.Add<Projectile>(bolt, "body", bolt.AddComponent<Rigidbody>(), "targetLayer", PlayerLayer);
+        HealBolt = Projectile("HealBolt", Hero);
 
         GameObject icon = Scenes.Ui("DamageIcon", null);
         B.Add<DamageIcon>(icon, "label", Scenes.Text("Amount", icon));
 
         GameObject hero = HeroPrefab = B.Go("Hero");
-        hero.layer = Hero;
-        B.Add<CapsuleCollider>(hero, "center", new Vector3(0, 1, 0), "radius", 0.4f, "height", 2f);
-        Rigidbody rb = B.Add<Rigidbody>(hero, "isKinematic", true);
-        NavMeshAgent agent = B.Add<NavMeshAgent>(hero, "speed", 3.5f, "angularSpeed", 720f);
-        var controller = new RuntimeAnimatorController("Hero");
-        controller.AddState("Idle", 1f, true);
-        foreach (string attack in new[] { "Sword Attack", "Bow Attack", "Magic Attack" }) controller.AddState(attack, 0.5f);
-        controller.AddState("Combat Start", 1f);
-        controller.AddState("Hit", 0.3f);
-        controller.AddState("MeleeAttack", 0.8f).AddEvent(0.3f, "EnableWeapon").AddEvent(0.5f, "DisableWeapon").AddEvent(0.8f, "FinishedAttacking");
-        foreach (string cast in new[] { "ArcherAttack", "MagicianAttack" })
-            controller.AddState(cast, 0.8f).AddEvent(0.4f, "ThrowProjectile").AddEvent(0.8f, "FinishedAttacking");
-        Animator animator = B.Add<Animator>(hero, "runtimeAnimatorController", controller);
+        B.Add<NavMeshAgent>(hero, "speed", 3.5f, "angularSpeed", 720f);
+        // Body, model with the animator and the weapon, projectile point (host/Combat.cs).
+        EnemyParametersLocator locator = EnemyParts(hero, false);
         hero.AddComponent<HeroFlashDamage>();
 
         Part("Body", hero, body, new Vector3(0, 1, 0), new Vector3(0.8f, 2, 0.8f));
@@ -139,9 +131,6 @@ public static partial class Content
         GameObject hair = B.Go("Hair", hero), beard = B.Go("Beard", hero), classes = B.Go("Classes", hero);
         foreach (string h in new[] { "Short", "Long", "Tail" }) Part(h, hair, body, new Vector3(0, 2, 0), new Vector3(0.5f, 0.2f, 0.5f));
         foreach (string b in new[] { "Full", "Goatee" }) Part(b, beard, body, new Vector3(0, 1.7f, 0.3f), new Vector3(0.3f, 0.2f, 0.1f));
-        GameObject weaponObject = B.Go("Weapon", hero, new Vector3(0.5f, 1, 0.8f));
-        Weapon weapon = B.Add<Weapon>(weaponObject, "damage", 10, "col", B.Add<BoxCollider>(weaponObject, "size", new Vector3(0.2f, 0.2f, 1.2f), "isTrigger", true));
-        Transform projectilePoint = B.Go("ProjectilePoint", hero, new Vector3(0, 1.2f, 0.6f)).transform;
         GameObject canvas = B.Go("SimulationCanvas", hero, new Vector3(0, 2.5f, 0));
         canvas.AddComponent<Canvas>();
         GameObject bar = Scenes.Ui("HealthBar", canvas, false);
@@ -164,20 +153,22 @@ public static partial class Content
         BossData = HeroAsset("Sir Gravemourn", HeroClasses.Knight, "Boss", 200, 2f, 15, 5, 100, 2f,
             new HeroDrops { soulsOnDeath = 150, heroicSoulsOnDeath = 5, xpOnDeath = 100, goldOnDeath = 50 }, bolt);
 
-        B.Add<WeaponAnimController>(hero, "weapon", weapon);
         B.Add<Hero>(hero, "deathDialog", Dialog("Retreat", Line(Speaker("Captain Aldric"), "We will be back... and we will be more.")),
-            "animator", animator, "simulationCanvas", canvas, "statsPanel", Scenes.Ui("Stats", canvas).transform, "damagePrefab", icon,
-            "projectilePoint", projectilePoint, "manaPerSecond", 5f, "manaPerHit", 10f, "manaPerAttack", 10f);
-        EnemyParametersLocator locator = B.Add<EnemyParametersLocator>(hero, "agent", agent, "animator", animator,
-            "AnimationParamNames", new List<string> { "Walk", "MeleeAttack", "ArcherAttack", "MagicianAttack", "Block", "Hit", "Evade", "AttackCount" },
-            "weaponAnimController", hero.GetComponent<WeaponAnimController>(), "projectilePoint", projectilePoint, "rb", rb, "healthBar", bar,
+            "animator", locator.animator, "simulationCanvas", canvas, "statsPanel", Scenes.Ui("Stats", canvas).transform, "damagePrefab", icon,
+            "projectilePoint", locator.projectilePoint, "manaPerSecond", 5f, "manaPerHit", 10f, "manaPerAttack", 10f);
+        B.Set(locator, "healthBar", bar,
             "healthBarInstant", Scenes.Ui("Instant", bar).AddComponent<Slider>(), "healthBarDelayed", Scenes.Ui("Delayed", bar).AddComponent<Slider>(),
-            "manaBar", Scenes.Ui("Mana", bar).AddComponent<Slider>(), "weapon", weapon, "previousWeapon", B.Go("PreviousWeapon", hero),
+            "manaBar", Scenes.Ui("Mana", bar).AddComponent<Slider>(), "previousWeapon", B.Go("PreviousWeapon", hero),
             "deathDialog", Dialog("BossDeath", Line(Speaker("Sir Gravemourn"), "Impossible... the guild will avenge me.")));
         B.Add<HeroGenerator>(hero, "bodyParts", Nested("BodyParts",
                 "skinColors", new List<Color> { new Color(1f, 0.85f, 0.7f), new Color(0.8f, 0.6f, 0.45f), new Color(0.45f, 0.3f, 0.2f) },
                 "hairColors", new List<Color> { Color.black, new Color(0.6f, 0.4f, 0.1f), new Color(0.9f, 0.8f, 0.3f), Color.red }),
             "partsContainers", new[] { Nested("Parts", "container", hair.transform), Nested("Parts", "container", beard.transform, "canBeNone", true) },
             "heroClasses", heroClasses.ToArray(), "FSMs", FSMs(), "enemyParametersLocator", locator, "pictureCamera", pictureCamera.GetComponent<Camera>());
+        // The boss is the same hero with the boss's animator (its entrance and the blade throw).
+        GameObject boss = UnityEngine.Object.Instantiate(hero);
+        boss.name = "Boss";
+        boss.GetComponentInChildren<Animator>().runtimeAnimatorController = EnemyAnimator(true);
+        BossData.prefab = boss;
     }
 }

@@ -40,6 +40,7 @@ public static class StateReport
             o.WriteLine($"Dialog: {Text("Main/Canvas/Dialog/Speaker")}: {line}{Buttons("Dialog/Choices")}");
         if (Text("Main/Canvas/GainedPanel/Souls") is string souls)
             o.WriteLine($"Gained: gold {Text("Main/Canvas/GainedPanel/Gold")} souls {souls} heroic {Text("Main/Canvas/GainedPanel/HeroicSouls")}");
+        if (Text("Main/Canvas/LostPage/Text") is string lost) o.WriteLine($"Lost: {lost}{Buttons("LostPage")}");
         if (Shown("Main/Canvas/SkillTree")) o.WriteLine($"SkillTree:{Buttons("SkillTree/Skills")}");
         ResourcesService res = Find<ResourcesService>();
         LevelService lvl = Find<LevelService>();
@@ -81,7 +82,7 @@ public static class StateReport
             Hero h = hero.GetComponent<Hero>();
             Enemy e = hero.GetComponent<Enemy>();
             Vector3 p = hero.transform.position;
-            string state = e != null && e.enabled ? $"enemy hp {e.Health?.HP}" : $"hp {h.Stats.health}/{h.Stats.maxHealth} mana {h.Stats.mana:0} speed {h.Stats.speed:0}";
+            string state = e != null && e.enabled ? $"enemy hp {e.Health?.HP} {Ai(e)}" : $"hp {h.Stats.health}/{h.Stats.maxHealth} mana {h.Stats.mana:0} speed {h.Stats.speed:0}";
             o.WriteLine($"hero {h.heroClass} {state} at ({p.x:0.0},{p.z:0.0})");
         }
         if (GameManager.Instance.RoundStarted)
@@ -89,8 +90,16 @@ public static class StateReport
                 o.WriteLine($"unit {u.slotData.name} {(u.IsDead ? "dead" : $"hp {u.Stats.health}/{u.Stats.maxHealth} mana {u.Stats.mana:0}")}");
         Player player = Find<Player>();
         if (player != null && player.gameObject.activeInHierarchy)
-            o.WriteLine($"player hp {player.Health.HP}/{player.Health.MaxHP} stamina {player.PlayerStats.Stamina:0}");
+        {
+            Vector3 p = player.transform.position;
+            string locked = ((LockOnTarget)B.Get(player, "lockAbility")).IsTargeting() ? " locked" : "";
+            o.WriteLine($"player hp {player.Health.HP}/{player.Health.MaxHP} stamina {player.PlayerStats.Stamina:0} mana {player.PlayerStats.Mana:0}" +
+                $" at ({p.x:0.0},{p.z:0.0}) anim {player.GetComponent<Animator>().CurrentStateName}{locked}");
+        }
     }
+
+    // The enemy's FSM state and animation.
+    static string Ai(Enemy e) => $"state {e.fsm?.CurrentState?.GetType().Name.Replace("State", "") ?? "none"} anim {((Animator)B.Get(e, "animator"))?.CurrentStateName}";
 
     // The active buttons under that canvas object, by name.
     static string Buttons(string path) => GameObject.Find("Main/Canvas/" + path) is GameObject go
