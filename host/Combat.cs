@@ -21,6 +21,8 @@ public static partial class Content
             Skill("Whirlwind", EquipableSlotType.Skill, 25, 3f, 25),
             Skill("Berserk", EquipableSlotType.Ultimate, 0, 0f, 60),
             Skill("Quake", EquipableSlotType.Skill, 40, 3f, 40),
+            Skill("Cleave", EquipableSlotType.Skill, 30, 2.5f, 20),
+            Skill("Shockwave", EquipableSlotType.Skill, 20, 4f, 30),
         };
     }
 
@@ -44,7 +46,7 @@ public static partial class Content
                 .AddEvent(0.3f, "EnableCombo").AddEvent(0.35f, "DisableWeapon").AddEvent(0.6f, "DisableCombo");
         c.AddState("ParryAttack", 0.8f).AddEvent(0f, "PlayClip", intParameter: 3).AddEvent(0.2f, "EnableWeapon")
             .AddEvent(0.45f, "DisableWeapon").behaviours.Add(B.Asset<ResetParry>("ResetParry"));
-        foreach (string skill in new[] { "Slash", "Whirlwind", "Quake" })
+        foreach (string skill in new[] { "Slash", "Whirlwind", "Quake", "Cleave", "Shockwave" })
             c.AddState(skill, 0.9f).AddEvent(0f, "PlayClip", intParameter: 4).AddEvent(0.4f, "PerformSkillEffect");
         // The charge ends the state itself (BerserkFinished), so it lasts longer than the charge.
         c.AddState("Berserk", 5f).AddEvent(0.2f, "StartBerserk");

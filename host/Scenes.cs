@@ -105,7 +105,7 @@ public static partial class Scenes
         GameObject actions = Page("room_actions");
         GameObject moveSlots = Page("move_slots_mode");
         GameObject simulation = Page("simulation_mode");
-        Page("smugglin_caravan");
+        GameObject caravan = Page("smugglin_caravan");
         var filters = new List<Button>();
         foreach (string filter in new[] { "All", "Rooms", "Units", "Traps" })
             filters.Add(Btn("Filter" + filter, shop));
@@ -118,6 +118,7 @@ public static partial class Scenes
             "roomActions", new BuildingUIService.RoomActionsPage { moveButton = Btn("Move", actions), sellButton = Btn("Sell", actions), backButton = Btn("Back", actions) },
             "roomsCatalog", Content.Catalog, "componentsDatabase", Content.Components(), "shopButtonPrefab", shopButton,
             "shopContainer", shopList.transform, "filterButtons", filters, "startRoundButton", Btn("StartRound", shop),
+            "leaveCaravanButton", Btn("LeaveCaravan", caravan),
             "gainedPanel", gained, "goldGainedText", Text("Gold", gained), "soulsGainedText", Text("Souls", gained),
             "heroicSoulsGainedText", Text("HeroicSouls", gained), "continueButton", Btn("Continue", gained),
             "confirmationDialog", confirm, "confirmationText", Text("Message", confirm),

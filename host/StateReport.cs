@@ -45,7 +45,7 @@ public static class StateReport
         ResourcesService res = Find<ResourcesService>();
         LevelService lvl = Find<LevelService>();
         o.Write($"souls {res.Souls} heroic {res.HeroicSouls} gold {res.Gold}");
-        o.WriteLine(lvl != null ? $" level {lvl.Level} xp {lvl.currentXp}/{lvl.currentXpToLevelUp} points {lvl.availableSkillPoints}" : "");
+        o.WriteLine(lvl != null ? $" level {lvl.Level} xp {lvl.currentXp}/{lvl.currentXpToLevelUp} points {lvl.availableSkillPoints}{Equipped()}" : "");
         foreach (AudioSource music in Object.FindObjectsByType<AudioSource>(FindObjectsSortMode.None).Where(a => a.isPlaying && a.loop))
             o.WriteLine($"music {music.clip.name} volume {music.volume:0.00}");
         // One-shot sounds since the last report.
@@ -100,6 +100,10 @@ public static class StateReport
 
     // The enemy's FSM state and animation.
     static string Ai(Enemy e) => $"state {e.fsm?.CurrentState?.GetType().Name.Replace("State", "") ?? "none"} anim {((Animator)B.Get(e, "animator"))?.CurrentStateName}";
+
+    // The player's skill, ultimate and power slots, as the skill tree fills them.
+    static string Equipped() => ServiceLocator.Instance.AccessService<InventoryService>() is InventoryService inv
+        ? " skills " + string.Join(",", new[] { "Skill1", "Skill2", "Ultimate", "Power" }.Select(n => (inv.GetSlot(n)?.equipableComponent as BaseSkill)?.equipableName ?? "-")) : "";
 
     // The active buttons under that canvas object, by name.
     static string Buttons(string path) => GameObject.Find("Main/Canvas/" + path) is GameObject go

@@ -47,6 +47,8 @@ public class BuildingUIService : BaseService
     [SerializeField] private List<Button> filterButtons = new List<Button>();
     [SerializeField] private ShopFilter shopFilter;
     [SerializeField] private Button startRoundButton;
+    // On the smugglin_caravan page: the caravan leaves, which ends its round.
+    [SerializeField] private Button leaveCaravanButton;
 
     [Header("Gained in round")]
     [SerializeField] private GameObject gainedPanel;
@@ -73,6 +75,11 @@ public class BuildingUIService : BaseService
             filterButtons[i].onClick.AddListener(() => SetShopFilter(filter));
         }
         if (startRoundButton != null) startRoundButton.onClick.AddListener(() => GameManager.Instance.StartRound());
+        if (leaveCaravanButton != null) leaveCaravanButton.onClick.AddListener(() =>
+        {
+            ServiceLocator.Instance.AccessService<HeroGroupService>().ClearGroup();
+            GameManager.Instance.EndRound();
+        });
         continueButton.onClick.AddListener(() =>
         {
             gainedPanel.SetActive(false);
