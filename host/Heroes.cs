@@ -40,7 +40,7 @@ public static partial class Content
             {
                 Wave(arrival, false, false, HeroClasses.Fighter, HeroClasses.Archer, HeroClasses.Cleric),
                 Wave(Dialog("Caravan", Line(smuggler, "Psst... a smugglers' caravan passes by. Care to trade?")), true, false, HeroClasses.Rogue),
-                Wave(null, false, false, HeroClasses.Knight, HeroClasses.Mage),
+                Wave(Dialog("Second", Line(captain, "The recruits fell. Now the veterans go in.")), false, false, HeroClasses.Knight, HeroClasses.Mage),
                 Wave(Dialog("BossArrival", Line(boss, "Your reign of terror ends today.")), false, true),
             });
         var wolves = B.Asset<GuildSO>("IronWolves", "guildName", "Iron Wolves", "guildColor", new Color(0.5f, 0.3f, 0.2f),

@@ -104,6 +104,7 @@ public class ExploreRoomState : ISimulationState
                             // A healer with nobody to heal falls back to a fixed melee reach of 2
                             // instead of its stat range.
                             attackRange = 2f;
+                            isHealer = false;
                         }
                     }
                 }
