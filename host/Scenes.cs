@@ -187,11 +187,13 @@ public static partial class Scenes
         GameObject gridObject = B.Go("Grid", root);
         Grid grid = B.Add<Grid>(gridObject, "cellSize", new Vector3(1, 1, 0));
         Tilemap tilemap = B.Go("Tilemap", gridObject).AddComponent<Tilemap>();
+        // The base plane takes the pointer rays; its grid is what BuildingSystem shows while placing.
         GameObject basePlane = Content.Renderer("Base", root, new Vector3(0, -0.01f, 0), new Vector3(80, 0.02f, 80), Content.Base, true);
+        GameObject gridLines = Content.Renderer("GridLines", basePlane, Vector3.zero, new Vector3(80, 0.02f, 80));
         GameObject rooms = B.Go("Rooms", root);
         B.Add<BuildingSystem>(B.Go("BuildingSystem", root), "gridLayout", grid, "yPos", 0f, "tilemap", tilemap,
             "blockedTile", Content.BlockedTile, "parentTransform", rooms.transform, "bossRoom", Content.BossRoom,
-            "baseObj", basePlane, "baseLayermask", 1 << Content.Base);
+            "baseObj", gridLines, "baseLayermask", 1 << Content.Base);
 
         GameObject services = B.Go("BuilderServices", root);
         B.Add<RoomGraphService>(services, "roundFloorMaterial", Content.RoundFloor);

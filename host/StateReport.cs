@@ -16,8 +16,11 @@ public static class StateReport
         return go != null && go.activeInHierarchy ? go.GetComponent<TMP_Text>().text : null;
     }
 
+    static int reported;
+
     public static void Print(TextWriter o)
     {
+        if (AudioSource.played.Count < reported) reported = 0;
         GameManager gm = GameManager.Instance;
         if (gm == null)
         {
@@ -32,7 +35,7 @@ public static class StateReport
         UIPage page = ((System.Collections.Generic.List<UIPage>)B.Get(Find<BuildingUIService>(), "pages")).FirstOrDefault(p => p.page.activeSelf);
         o.WriteLine($"page {page?.name ?? "none"}");
         foreach (string panel in new[] { "ConfirmationDialog/Message", "Notification/Text", "Tutorial/Text", "Dialog/Line", "GainedPanel/Souls" })
-            if (Text("Canvas/" + panel) is string t) o.WriteLine($"{panel.Split('/')[0]}: {t}");
+            if (Text("Main/Canvas/" + panel) is string t) o.WriteLine($"{panel.Split('/')[0]}: {t}");
         ResourcesService res = Find<ResourcesService>();
         LevelService lvl = Find<LevelService>();
         o.Write($"souls {res.Souls} heroic {res.HeroicSouls} gold {res.Gold}");
@@ -41,7 +44,17 @@ public static class StateReport
             o.WriteLine($"music {music.clip.name} volume {music.volume:0.00}");
         BuildingStateService bs = sl.AccessService<BuildingStateService>();
         if (bs != null) o.WriteLine($"mode {bs.currentMode?.GetType().Name ?? "none"}" +
-            $"{(BuildingSystem.Instance.placingObject != null ? " holding " + BuildingSystem.Instance.placingObject.name : "")}");
+            $"{(BuildingSystem.Instance.placingObject != null ? Held(BuildingSystem.Instance.placingObject) : "")}");
+        if (CameraMovement.Instance != null && CameraMovement.Instance.isActiveAndEnabled)
+        {
+            Transform rig = CameraMovement.Instance.transform;
+            float zoom = rig.GetComponent<Unity.Cinemachine.CinemachinePositionComposer>()?.CameraDistance
+                ?? ((Unity.Cinemachine.CinemachinePositionComposer)B.Get(CameraMovement.Instance, "cam")).CameraDistance;
+            o.WriteLine($"camera ({rig.position.x:0.0},{rig.position.z:0.0}) yaw {rig.eulerAngles.y:0} zoom {zoom:0.0}");
+        }
+        string sounds = string.Join(" ", AudioSource.played.Skip(reported).Where(p => p.oneShot).Select(p => p.clip.name));
+        if (sounds != "") o.WriteLine("sounds " + sounds);
+        reported = AudioSource.played.Count;
         RoomGraphService graph = sl.AccessService<RoomGraphService>();
         if (graph != null)
         {
@@ -73,6 +86,14 @@ public static class StateReport
         if (player != null && player.gameObject.activeInHierarchy)
             o.WriteLine($"player hp {player.Health.HP}/{player.Health.MaxHP} stamina {player.PlayerStats.Stamina:0}");
     }
+
+    static string Held(PlaceableObject held)
+    {
+        Vector3Int cell = BuildingSystem.Instance.gridLayout.WorldToCell(held.transform.position);
+        return $" holding {held.name} cell ({cell.x},{cell.y}) yaw {held.transform.eulerAngles.y:0} tint {Tint(held.floors[0].material.color)}";
+    }
+
+    static string Tint(Color c) => c.a < 1f ? (c.g > c.r ? "green" : c.b < 0.5f ? "red" : "white") : "none";
 
     static T Find<T>() where T : Component => Object.FindObjectsByType<T>(FindObjectsSortMode.None).FirstOrDefault();
 }

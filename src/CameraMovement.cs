@@ -206,7 +206,7 @@ public class CameraMovement : MonoBehaviour
         }
 
         DragCamera(worldDelta);
-        lastWorldPoint = currentWorldPoint;
+        // The grabbed point stays the reference: after the move it lies under the pointer again.
     }
 
     #region Reset

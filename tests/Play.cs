@@ -22,4 +22,16 @@ public static class Play
         }
         return output.ToString();
     }
+
+    // The game started and loaded, for rule tests that call its parts directly.
+    public static void Game(int seed = 1)
+    {
+        Run("game", "wait 3\n", seed);
+    }
+
+    // The state block printed last.
+    public static string Last(string output)
+    {
+        return output.Substring(output.LastIndexOf("round "));
+    }
 }
