@@ -97,4 +97,82 @@ public class BuildTests
         foreach (string line in commands.Split('\n')) Host.Command(line, output);
         return output.ToString();
     }
+    static PlaceableObject Room(GameObject prefab, float x, float z, float yaw = 0)
+    {
+        GameObject room = Object.Instantiate(prefab, new Vector3(x, 0, z), Quaternion.Euler(0, yaw, 0));
+        return room.GetComponent<PlaceableObject>();
+    }
+
+    [Fact]
+    public void FootprintIsCheckedOnBlockedCellsTurnedAndOnTheEdge()
+    {
+        Play.Game();
+        BuildingSystem building = BuildingSystem.Instance;
+
+        Assert.True(building.CanBePlaced(Room(Content.Hall, -5, 0)));
+        Assert.False(building.CanBePlaced(Room(Content.Hall, -4.5f, 0)));
+        Assert.False(building.CanBePlaced(Room(Content.Hall, -5, 0, 90)));
+        Assert.True(building.CanBePlaced(Room(Content.Hall, -6, 0, 90)));
+        Assert.False(building.CanBePlaced(Room(Content.Corridor, 7, 7)));
+        Assert.True(building.CanBePlaced(Room(Content.Corridor, 8, 7)));
+    }
+
+    [Fact]
+    public void DoorsMeetOnlyCloseAndFacing()
+    {
+        Play.Game();
+        Transform Door(float x, float yaw)
+        {
+            Transform door = new GameObject("door").transform;
+            door.SetPositionAndRotation(new Vector3(x, 3, 0), Quaternion.Euler(0, yaw, 0));
+            return door;
+        }
+        DoorInfo a = new DoorInfo(Door(0, 90), Vector3.zero);
+        BuildingSystem building = BuildingSystem.Instance;
+
+        Assert.True(building.AreDoorsConnected(a, new DoorInfo(Door(0.09f, 270), Vector3.zero)));
+        Assert.True(building.AreDoorsConnected(a, new DoorInfo(Door(0, 250), Vector3.zero)));
+        Assert.False(building.AreDoorsConnected(a, new DoorInfo(Door(0.11f, 270), Vector3.zero)));
+        Assert.False(building.AreDoorsConnected(a, new DoorInfo(Door(0, 90), Vector3.zero)));
+        Assert.False(building.AreDoorsConnected(a, new DoorInfo(Door(0, 230), Vector3.zero)));
+    }
+
+    [Fact]
+    public void RoundStartsOnlyWhenTheBossIsReachableFromTheEntrance()
+    {
+        Play.Game();
+        RoomGraphService graph = ServiceLocator.Instance.AccessService<RoomGraphService>();
+        Assert.False(graph.CanStartRound());
+
+        // An entrance whose door meets only the corridor's far door: linked to it, not to the boss.
+        RoomNode entrance = new RoomNode(Room(Content.EntranceRoom, 0, -9));
+        graph.AddRoom(entrance);
+        graph.EntranceRoom = entrance;
+        Assert.False(graph.CanStartRound());
+
+        PlaceableObject corridor = Room(Content.Corridor, 0, -5);
+        graph.AddRoom(new RoomNode(corridor));
+        Assert.Equal(new[] { "Corridor(Clone)" }, entrance.ConnectedRooms.ConvertAll(r => r.PlaceableObject.name));
+        Assert.Equal(2, graph.BossRoom.ConnectedRooms.Count + entrance.ConnectedRooms.Count);
+        Assert.True(graph.CanStartRound());
+        Assert.Equal(2, corridor.glowingLines.Count);
+        Assert.False(corridor.glowingLines[0].activeSelf);
+
+        graph.RemoveRoom(corridor);
+        Assert.False(graph.CanStartRound());
+        Assert.Empty(entrance.ConnectedRooms);
+        Assert.Empty(corridor.glowingLines);
+    }
+
+    [Fact]
+    public void HeldRoomTintFollowsFitDoorsAndTutorial()
+    {
+        string output = Play.Run("game", Start + "ui Hall\nmouse 8.5 0.5\nstate\nmouse -4.5 0.5\nstate\nmouse 0.5 0.5\nstate\n");
+        Assert.Contains("cell (8,0) yaw 0 tint white", output);
+        Assert.Contains("cell (-5,0) yaw 0 tint green", output);
+        Assert.Contains("cell (0,0) yaw 0 tint red", output);
+
+        ServiceLocator.Instance.AccessService<TutorialService>().TryTriggerTutorial("start_round");
+        Assert.Contains("cell (9,0) yaw 0 tint red", RunMore("mouse 9.5 0.5\nstate\n"));
+    }
 }
