@@ -8,6 +8,9 @@ using Object = UnityEngine.Object;
 
 public static class StateReport
 {
+    static int reported;
+    static GameManager reportedGame;
+
     static bool Shown(string name) => GameObject.Find(name) is GameObject go && go.activeInHierarchy;
 
     static string Text(string path)
@@ -16,11 +19,9 @@ public static class StateReport
         return go != null && go.activeInHierarchy ? go.GetComponent<TMP_Text>().text : null;
     }
 
-    static int reported;
 
     public static void Print(TextWriter o)
     {
-        if (AudioSource.played.Count < reported) reported = 0;
         GameManager gm = GameManager.Instance;
         if (gm == null)
         {
@@ -42,19 +43,22 @@ public static class StateReport
         o.WriteLine(lvl != null ? $" level {lvl.Level} xp {lvl.currentXp}/{lvl.currentXpToLevelUp} points {lvl.availableSkillPoints}" : "");
         foreach (AudioSource music in Object.FindObjectsByType<AudioSource>(FindObjectsSortMode.None).Where(a => a.isPlaying && a.loop))
             o.WriteLine($"music {music.clip.name} volume {music.volume:0.00}");
+        // One-shot sounds since the last report.
+        if (!ReferenceEquals(reportedGame, gm)) reported = 0;
+        reportedGame = gm;
+        string sounds = string.Join(",", AudioSource.played.Skip(reported).Where(p => p.oneShot).Select(p => p.clip?.name));
+        reported = AudioSource.played.Count;
+        if (sounds != "") o.WriteLine($"sounds {sounds}");
         BuildingStateService bs = sl.AccessService<BuildingStateService>();
         if (bs != null) o.WriteLine($"mode {bs.currentMode?.GetType().Name ?? "none"}" +
-            $"{(BuildingSystem.Instance.placingObject != null ? Held(BuildingSystem.Instance.placingObject) : "")}");
+            $"{(BuildingSystem.Instance.placingObject != null ? Held(BuildingSystem.Instance.placingObject) : "")}" +
+            $"{(bs.currentMode is PlaceSlotsMode { placingComponent: GameObject held } ? $" holding {held.name} yaw {held.transform.eulerAngles.y:0} tint {Tint(held.GetComponent<TransparentController>().rend.material.color)}" : "")}");
         if (CameraMovement.Instance != null && CameraMovement.Instance.isActiveAndEnabled)
         {
             Transform rig = CameraMovement.Instance.transform;
-            float zoom = rig.GetComponent<Unity.Cinemachine.CinemachinePositionComposer>()?.CameraDistance
-                ?? ((Unity.Cinemachine.CinemachinePositionComposer)B.Get(CameraMovement.Instance, "cam")).CameraDistance;
+            float zoom = ((Unity.Cinemachine.CinemachinePositionComposer)B.Get(CameraMovement.Instance, "cam")).CameraDistance;
             o.WriteLine($"camera ({rig.position.x:0.0},{rig.position.z:0.0}) yaw {rig.eulerAngles.y:0} zoom {zoom:0.0}");
         }
-        string sounds = string.Join(" ", AudioSource.played.Skip(reported).Where(p => p.oneShot).Select(p => p.clip.name));
-        if (sounds != "") o.WriteLine("sounds " + sounds);
-        reported = AudioSource.played.Count;
         RoomGraphService graph = sl.AccessService<RoomGraphService>();
         if (graph != null)
         {
@@ -63,7 +67,7 @@ public static class StateReport
                 Transform t = room.PlaceableObject.transform;
                 Vector3Int cell = BuildingSystem.Instance.gridLayout.WorldToCell(t.position);
                 string links = string.Join(",", room.ConnectedRooms.Select(r => r.PlaceableObject.name));
-                string slots = string.Join(" ", room.RoomData.slots.Select(s => $"L{s.level}:{(s.isOccupied ? s.slotComponent.name : "free")}"));
+                string slots = string.Join(" ", room.RoomData.slots.Select(s => $"L{s.level}:{(s.isOccupied ? s.slotComponent.name : "free")}{(s.transform.GetChild(0).gameObject.activeSelf ? "(glow)" : "")}"));
                 o.WriteLine($"room {room.PlaceableObject.name} {room.PlaceableObject.buildingType} cell ({cell.x},{cell.y}) yaw {t.eulerAngles.y:0} links [{links}] slots [{slots}]");
             }
         }
