@@ -17,7 +17,7 @@ public static partial class Content
 
     public static void Layers()
     {
-        string[] names = { "Default", "TransparentFX", "Ignore Raycast", "Player", "Water", "UI", "Room", "Hero", "Floor", "Slot", "Base" };
+        string[] names = { "Default", "TransparentFX", "Ignore Raycast", "Player", "Water", "UI", "Room", "Hero", "Floor", "Slot", "Base", "GroundCrack" };
         for (int i = 0; i < names.Length; i++) LayerMask.SetLayerName(i, names[i]);
     }
 

@@ -90,8 +90,8 @@ public static class Host
 
     static bool Ui(string name, TextWriter output)
     {
-        Button button = Object.FindObjectsByType<Button>(FindObjectsSortMode.None)
-            .FirstOrDefault(b => b.name == name && b.gameObject.activeInHierarchy && b.interactable);
+        Button button = Pick<Button>(name, b => b.interactable)
+            ?? Pick<Button>(name, b => b.interactable && b.GetComponentInChildren<TMP_Text>()?.text == name.Split('@')[0], false);
         if (button == null)
         {
             output.WriteLine($"no active button {name}");
@@ -104,9 +104,8 @@ public static class Host
 
     static bool SetValue(string name, string value, TextWriter output)
     {
-        foreach (Component c in Object.FindObjectsByType<Component>(FindObjectsSortMode.None))
+        if (Pick<Component>(name, x => x is TMP_InputField || x is TMP_Dropdown || x is Slider) is Component c)
         {
-            if (c.name != name || !c.gameObject.activeInHierarchy) continue;
             switch (c)
             {
                 case TMP_InputField field: field.text = value; Frames(1); return true;
@@ -121,4 +120,16 @@ public static class Host
         output.WriteLine($"no active field {name}");
         return true;
     }
+
+    // "Name" or "Name@k": the k-th (from 1, in hierarchy order) active one of that name (or, byName false, any that passes ok).
+    static T Pick<T>(string name, Func<T, bool> ok, bool byName = true) where T : Component
+    {
+        string[] parts = name.Split('@');
+        int k = parts.Length > 1 ? int.Parse(parts[1], Inv) : 1;
+        return Object.FindObjectsByType<T>(FindObjectsSortMode.None)
+            .Where(c => (!byName || c.name == parts[0]) && c.gameObject.activeInHierarchy && ok(c))
+            .OrderBy(c => Order(c.transform), StringComparer.Ordinal).Skip(k - 1).FirstOrDefault();
+    }
+
+    static string Order(Transform t) => (t.parent != null ? Order(t.parent) : "") + t.GetSiblingIndex().ToString("D4", Inv);
 }

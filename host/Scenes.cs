@@ -177,7 +177,10 @@ public static partial class Scenes
         Slider sensitivity = Ui("Sensitivity", pages[1].page).AddComponent<Slider>();
         sensitivity.minValue = 0.1f;
         sensitivity.maxValue = 3f;
-        B.Add<PauseController>(B.Go("Pause", root), "pauseScreen", pause, "pages", pages);
+        PauseController controller = B.Add<PauseController>(B.Go("Pause", root), "pauseScreen", pause, "pages", pages);
+        foreach (UIPage page in pages)
+            Btn("Page_" + page.name, group).onClick.AddListener(() => controller.ChangePage(page.name));
+        Btn("Resume", group).onClick.AddListener(controller.HidePauseScreen);
         B.Add<SettingsManager>(B.Go("Settings", root), "buildingSensitivitySlider", sensitivity);
     }
 

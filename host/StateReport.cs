@@ -21,7 +21,9 @@ public static class StateReport
         GameManager gm = GameManager.Instance;
         if (gm == null)
         {
-            o.WriteLine("no game");
+            if (RoomBuilderUI.Instance != null) Tools.RoomBuilder(o);
+            else if (Find<RollingCredits>() is RollingCredits credits) o.WriteLine($"credits y {((RectTransform)credits.transform).anchoredPosition.y:0}");
+            else o.WriteLine("no game");
             return;
         }
         Scene boss = SceneManager.GetSceneByName("Boss");
@@ -31,6 +33,7 @@ public static class StateReport
         ServiceLocator sl = ServiceLocator.Instance;
         UIPage page = ((System.Collections.Generic.List<UIPage>)B.Get(Find<BuildingUIService>(), "pages")).FirstOrDefault(p => p.page.activeSelf);
         o.WriteLine($"page {page?.name ?? "none"}");
+        Tools.Pause(o);
         foreach (string panel in new[] { "ConfirmationDialog/Message", "Notification/Text", "Tutorial/Text", "Dialog/Line", "GainedPanel/Souls" })
             if (Text("Canvas/" + panel) is string t) o.WriteLine($"{panel.Split('/')[0]}: {t}");
         ResourcesService res = Find<ResourcesService>();

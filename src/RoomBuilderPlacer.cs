@@ -30,6 +30,16 @@ public class RoomBuilderPlacer : MonoBehaviour
         Instance = this;
         inputs = new();
         inputs.Building.Enable();
+        // Subscribed once: ClearEvents cannot remove these lambdas.
+        inputs.Building.Confirm.performed += (ctx) => HandleClick();
+        inputs.Building.Cancel.performed += (ctx) => HandleCancel();
+        inputs.Building.Rotate.performed += (ctx) => HandleRotate();
+        inputs.Building.Modifier.performed += (ctx) =>
+        {
+            Destroy(placingTile);
+            placingTile = null;
+            ClearEvents();
+        };
     }
 
     /// <summary>
@@ -79,16 +89,6 @@ public class RoomBuilderPlacer : MonoBehaviour
         {
             placingTile.layer = LayerMask.NameToLayer("Room");
         }
-        // Each call adds four more handlers to the Building actions.
-        inputs.Building.Confirm.performed += (ctx) => HandleClick();
-        inputs.Building.Cancel.performed += (ctx) => HandleCancel();
-        inputs.Building.Rotate.performed += (ctx) => HandleRotate();
-        inputs.Building.Modifier.performed += (ctx) =>
-        {
-            Destroy(placingTile);
-            placingTile = null;
-            ClearEvents();
-        };
     }
 
     /// <summary>
@@ -123,6 +123,7 @@ public class RoomBuilderPlacer : MonoBehaviour
 
     public void HandleRotate()
     {
+        if (placingTile == null) return;
         if (!IsMouseInsideScreen()) return;
         if (EventSystem.current.IsPointerOverGameObject()) return;
         // Each press adds 90 degrees around the vertical axis, so four presses return the tile to
