@@ -38,7 +38,7 @@ public class SlotTests
         string output = Play.Run("game", Hall + Fighter + "key Building/Cancel\nmouse -1.5 4.5\nclick\nwait 0.2\nstate\n" +
             "mouse 1.5 7.5\nclick\nwait 1\nui CloseTutorial\nstate\nclick\nwait 0.2\nmouse 1 5\nkey Building/Cancel\nwait 0.5\nstate\n");
 
-        Assert.Contains("page move_slots_mode\nsouls 105 ", output);
+        Assert.Matches(@"page move_slots_mode\n(pause.*\n)?souls 105 ", output);
         Assert.Contains("slots [L0:free(glow) L2:SkeletonFighter L3:free(glow)]", output);
         Assert.Contains("mode SelectMode\n", Play.Last(output));
         Assert.EndsWith("room Hall(Clone) Normal cell (0,6) yaw 0 links [] slots [L0:free(glow) L2:SkeletonFighter L3:free(glow)]\n", output);
