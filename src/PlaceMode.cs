@@ -131,13 +131,14 @@ public class PlaceMode : IBuildingMode
 
     private IEnumerator TriggerTutorial()
     {
-        ServiceLocator.Instance.AccessService<BuildingStateService>().SetMode(new SelectMode());
+        // A copy still held after a purchase keeps following the pointer.
+        if (BuildingSystem.Instance.placingObject == null)
+            ServiceLocator.Instance.AccessService<BuildingStateService>().SetMode(new SelectMode());
         yield return new WaitForSeconds(0.5f);
 
         var tutorialService = ServiceLocator.Instance.AccessService<TutorialService>();
 
-        // "start_round" is tried only when "buy_unit" does not trigger. The 0.5 s wait comes after
-        // switching to SelectMode.
+        // "start_round" is tried only when "buy_unit" does not trigger.
         if (!tutorialService.TryTriggerTutorial("buy_unit"))
         {
             tutorialService.TryTriggerTutorial("start_round");

@@ -26,6 +26,11 @@ public class BuildTests
         Assert.Null(Tiles.GetTile(new Vector3Int(-2, -8, 0)));
         Slot slot = ServiceLocator.Instance.AccessService<RoomGraphService>().EntranceRoom.RoomData.slots[0];
         Assert.True(slot.transform.GetChild(0).gameObject.activeSelf);
+
+        // While souls last, another copy follows the pointer.
+        output = Play.Last(RunMore("ui CloseTutorial\nui Corridor\nmouse 5.5 5.5\nclick\nui Confirm\nwait 1\nstate\n"));
+        Assert.Contains("souls 110", output);
+        Assert.Contains("mode PlaceMode holding Corridor(Clone)", output);
     }
 
     [Fact]
