@@ -57,7 +57,7 @@ public static partial class Content
     {
         GameObject player = B.Go("Player", root, new Vector3(0, 0, -8));
         player.layer = PlayerLayer;
-        player.AddComponent<CharacterController>();
+        B.Add<CharacterController>(player, "center", new Vector3(0, 1, 0));
         // Kinematic: the controller moves it; the enemies' pursuit and measure steer from its body.
         B.Add<Rigidbody>(player, "isKinematic", true, "useGravity", false);
         B.Add<Animator>(player, "runtimeAnimatorController", PlayerAnimator());
@@ -67,9 +67,9 @@ public static partial class Content
             clips.Add(new AudioClip(clip, 0.5f));
         B.Add<SFXPlayer>(player, "clips", clips);
         Renderer("Model", player, new Vector3(0, 1, 0), new Vector3(0.8f, 2, 0.8f));
-        // The blade reaches out past the player's own body, which it would hurt too.
-        GameObject weaponObject = B.Go("Weapon", player, new Vector3(0.3f, 1, 1.3f));
-        BoxCollider blade = B.Add<BoxCollider>(weaponObject, "size", new Vector3(0.3f, 0.3f, 1.4f), "isTrigger", true, "enabled", false);
+        // The swing's reach in front of the player, off until an attack's event turns it on.
+        GameObject weaponObject = B.Go("Weapon", player, new Vector3(0, 1, 1.2f));
+        BoxCollider blade = B.Add<BoxCollider>(weaponObject, "size", new Vector3(1.4f, 0.5f, 1.6f), "isTrigger", true, "enabled", false);
         GameObject cameraObject = B.Go("PlayerCamera", root, new Vector3(0, 8, -16));
         cameraObject.tag = "MainCamera";
         cameraObject.transform.rotation = Quaternion.Euler(35, 0, 0);
@@ -121,8 +121,8 @@ public static partial class Content
         NavMeshAgent agent = root.GetComponent<NavMeshAgent>() ?? root.AddComponent<NavMeshAgent>();
         GameObject model = B.Go("Model", root);
         Animator animator = B.Add<Animator>(model, "runtimeAnimatorController", EnemyAnimator(boss));
-        GameObject weaponObject = B.Go("Weapon", model, new Vector3(0.3f, 1, 1.1f));
-        BoxCollider blade = B.Add<BoxCollider>(weaponObject, "size", new Vector3(0.3f, 0.3f, 1.4f), "isTrigger", true, "enabled", false);
+        GameObject weaponObject = B.Go("Weapon", model, new Vector3(0, 1, 1.1f));
+        BoxCollider blade = B.Add<BoxCollider>(weaponObject, "size", new Vector3(1f, 0.5f, 1.4f), "isTrigger", true, "enabled", false);
         Weapon weapon = B.Add<Weapon>(weaponObject, "col", blade);
         return B.Add<EnemyParametersLocator>(root, "agent", agent, "AnimationParamNames", new List<string>(EnemyParams),
             "animator", animator, "weaponAnimController", B.Add<WeaponAnimController>(model, "weapon", weapon),

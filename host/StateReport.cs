@@ -40,7 +40,7 @@ public static class StateReport
             o.WriteLine($"Dialog: {Text("Main/Canvas/Dialog/Speaker")}: {line}{Buttons("Dialog/Choices")}");
         if (Text("Main/Canvas/GainedPanel/Souls") is string souls)
             o.WriteLine($"Gained: gold {Text("Main/Canvas/GainedPanel/Gold")} souls {souls} heroic {Text("Main/Canvas/GainedPanel/HeroicSouls")}");
-        if (Text("Main/Canvas/LostPage/Text") is string lost) o.WriteLine($"Lost: {lost}{Buttons("LostPage")}");
+        if (Shown("Main/Canvas/LostPage")) o.WriteLine($"Lost:{Buttons("LostPage")}");
         if (Shown("Main/Canvas/SkillTree")) o.WriteLine($"SkillTree:{Buttons("SkillTree/Skills")}");
         ResourcesService res = Find<ResourcesService>();
         LevelService lvl = Find<LevelService>();

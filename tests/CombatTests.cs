@@ -1,60 +1,99 @@
-using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using KieranCoppins.DecisionTrees;
+using Unity.Cinemachine;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 
 public class CombatTests
 {
-    readonly ITestOutputHelper log;
-    public CombatTests(ITestOutputHelper log) => this.log = log;
+    // Entrance placed against the boss room, the first wave's party walks in and the combat tutorial starts combat.
+    const string ToCombat = "wait 3\nui Entrance\nmouse 0 -5\nclick\nui Confirm\nwait 1\nui CloseTutorial\nui StartRound\nwait 1\n" +
+        "ui Next\nui choice_1\nui Next\nwait 6\nstate\nui CloseTutorial\nwait 3\nstate\n";
 
-    static string Cmds(StringWriter o, string commands)
-    {
-        foreach (string line in commands.Split('\n')) if (!Host.Command(line, o)) o.WriteLine("? " + line);
-        return o.ToString();
-    }
-
-    static GameObject SpawnHero(HeroClasses c, Type script, Vector3 at)
-    {
-        GameObject arrow = null, heal = null;
-        GameObject.BuildPrefabs(() => { arrow = Content.Projectile("Arrow", Content.PlayerLayer); heal = Content.Projectile("Heal", Content.Hero); });
-        GameObject root = new GameObject(c.ToString());
-        root.transform.position = at;
-        root.AddComponent<Hero>();
-        root.AddComponent<HeroFlashDamage>().Setup(new List<Material>());
-        var loc = Content.EnemyParts(root, script == typeof(Boss));
-        var enemy = (Enemy)root.AddComponent(script);
-        var data = B.Asset<HeroDataSO>(c.ToString(), "heroClass", c, "enemyStats", Content.CombatStats(c, arrow, heal));
-        var fsm = Content.FSMs().First(f => f.name == c.ToString());
-        enemy.SetupFromHeroData(data, fsm, loc);
-        enemy.enabled = false;
-        var group = ServiceLocator.Instance.AccessService<HeroGroupService>();
-        group.currentGroup.Add(data);
-        group.currentGroupInstances.Add(root);
-        return root;
-    }
-
-    static string Co(object c) => c == null ? "null" : $"done {B.Get(c, "done")} frame {B.Get(c, "frame")}/{Time.frameCount} listed {((System.Collections.IList)typeof(Engine).GetField("coroutines", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null)).Contains(c)} wait {B.Get(c, "wait")} stack {string.Join(",", ((System.Collections.IEnumerable)B.Get(c, "stack")).Cast<object>().Select(x => x.GetType().Name))}";
-
-    static string Pick(Enemy e) { try { return e.fsm.decisionTree.Run()?.name; } catch (Exception x) { return x.Message + " player " + (e.Player == null) + " enemy " + (B.Get(e.fsm.decisionTree.Root.child, "enemy") == null); } }
-
-    static string ScratchInput = File.ReadAllText("/tmp/scratch.txt");
+    const string Combo = "key Player/LightAttack\nwait 0.35\nkey Player/LightAttack\nwait 0.35\nkey Player/LightAttack\n";
 
     [Fact]
-    public void Scratch()
+    public void BossCombatFromTheStartEndsTheRoundWhenAllHeroesFall()
     {
-        var o = new StringWriter();
-        Host.Start("game", 1, o);
-        Cmds(o, "wait 3");
-        SpawnHero(HeroClasses.Fighter, typeof(Melee), new Vector3(0, 0, 0));
-        SpawnHero(HeroClasses.Archer, typeof(Archer), new Vector3(1, 0, 0));
-        SpawnHero(HeroClasses.Cleric, typeof(Cleric), new Vector3(2, 0, 0));
-        B.Set(GameManager.Instance, "roundStarted", true);
+        string output = Play.Run("game", ToCombat +
+            "hold Player/Move 0 1\nwait 0.5\nhold Player/Sprint\nwait 0.5\nrelease Player/Sprint\nrelease Player/Move\nstate\n" +
+            "key Player/Roll\nwait 0.2\nstate\nwait 3.7\nkey Player/Lock\n" + Combo + "wait 0.2\nstate\n" +
+            "wait 1.3\nkey Player/HeavyAttack\nwait 0.2\nstate\nwait 0.8\nstate\nkey Player/Skill1\nwait 0.8\nstate\n" +
+            "wait 0.3\nkey Player/Skill2\nwait 0.5\nstate\nwait 0.5\nkey Player/Lock\nkey Player/Ultimate\nwait 1\nstate\nwait 3\nstate\n");
+        string[] states = output.Split("round ").Skip(1).ToArray();
+
+        Assert.Contains("Tutorial: The heroes reached your lair", states[0]);
+        // Faded to the arena with combat music; heroes at the spawn points run their AI.
+        Assert.Contains("phase combat", states[1]);
+        Assert.Contains("music combat volume 1.00", states[1]);
+        Assert.Contains("hero Cleric enemy hp 70 state Heal", states[1]);
+        Assert.Contains("at (-1.0,8.0)", states[1]);
+        Assert.Contains("player hp 100/100 stamina 99 mana 100 at (0.0,-4.9)", states[2]);
+        Assert.Contains("anim Roll", states[3]);
+        Assert.Contains("sounds swing,swing,swing", states[4]);
+        Assert.Contains("hero Fighter enemy hp 50 state Attack anim Hit", states[4]);
+        Assert.Contains("anim Light3 locked", states[4]);
+        // The parried fighter is stunned; the parry attack answers with double damage.
+        Assert.Contains("sounds parry", states[5]);
+        Assert.Contains("anim ParryAttack", states[5]);
+        Assert.Contains("hero Fighter enemy hp 50 state Evade anim Hit", states[5]);
+        Assert.Contains("hero Fighter enemy hp 10", states[6]);
+        Assert.Contains("anim Slash", states[7]);
+        Assert.DoesNotContain("Fighter", states[7]);
+        Assert.Contains("mana 68 at (0.0,-4.9) anim Whirlwind", states[8]);
+        Assert.Contains("sounds berserk", states[9]);
+        Assert.Contains("hero Archer enemy hp 20", states[9]);
+        Assert.Contains("anim Berserk", states[9]);
+        Assert.StartsWith("2 phase", states[10]);
+        Assert.DoesNotContain("hero ", states[10]);
+        foreach (string ai in new[] { "state Measure", "state Pursue", "state Evade", "anim ArcherAttack", "anim MagicianAttack" })
+            Assert.Contains(ai, output);
+        Assert.True(Object.FindObjectsByType<CinemachineImpulseSource>(FindObjectsInactive.Include, FindObjectsSortMode.None).Single().ImpulseCount > 3);
+    }
+
+    [Fact]
+    public void PlayerDeathClearsThePartyKeepsTheGuildAndTheLostPageRespawns()
+    {
+        string output = Play.Run("game", ToCombat + "wait 32\nstate\nui Respawn\nwait 1\nstate\nui StartRound\nwait 1\nstate\n");
+        string[] states = output.Split("round ").Skip(1).ToArray();
+
+        Assert.Contains("player hp 0/100", states[2]);
+        Assert.Contains("Lost: [Text: You have fallen. The guild will come back.] [Respawn]", states[2]);
+        Assert.DoesNotContain("hero ", states[2]);
+        Assert.StartsWith("2 phase build\npage build_mode", states[3]);
+        Assert.DoesNotContain("Lost:", states[3]);
+        // The same guild comes back with its first wave.
+        Assert.Contains("Dialog: Captain Aldric: So this is the lair of the Dungeon Lord.", states[4]);
+        Assert.Contains("hero Fighter hp 95/95", states[4]);
+    }
+
+    [Fact]
+    public void TheBossEntersWithCombatStartThenThrowsItsBlade()
+    {
+        Play.Run("game", "wait 3\n");
+        HeroGroupService group = ServiceLocator.Instance.AccessService<HeroGroupService>();
+        GameObject boss = Object.Instantiate(Content.BossData.prefab, new Vector3(0, 0, 6), Quaternion.identity);
+        group.currentGroup.Add(Content.BossData);
+        group.currentGroupInstances.Add(boss);
+        boss.GetComponent<HeroGenerator>().ForceStats(Content.BossData);
         GameManager.Instance.StartBossCombat();
-        Cmds(o, ScratchInput);
-        log.WriteLine(o.ToString());
+        Animator animator = boss.GetComponentInChildren<Animator>();
+        Boss enemy = boss.GetComponent<Boss>();
+        Transform blade = ((Weapon)B.Get(enemy, "blade")).transform;
+
+        Host.Wait(2.5f);
+        Assert.Equal("Combat Start", animator.CurrentStateName);
+        Assert.False(enemy.enabled);
+        Host.Wait(2f);
+        Assert.True(enemy.enabled);
+        Assert.Equal(300, enemy.Health.HP);
+        Host.Wait(4f);
+        Assert.Contains("ArcherAttack", animator.EnteredStates);
+        Assert.Null(blade.parent);
+        Host.Wait(4f);
+        Assert.Contains("MagicianAttack", animator.EnteredStates);
+        Assert.Same(animator.transform, blade.parent);
     }
 }
