@@ -96,4 +96,178 @@ public class CombatTests
         Assert.Contains("MagicianAttack", animator.EnteredStates);
         Assert.Same(animator.transform, blade.parent);
     }
+
+    // A melee enemy at the origin facing +z, with its player (a second enemy as a plain Character) at that point.
+    static Melee Enemy(Vector3 playerAt, params string[] states)
+    {
+        Engine.Reset();
+        Content.Layers();
+        Melee player = new GameObject("Target").AddComponent<Melee>();
+        player.transform.position = playerAt;
+        Melee e = new GameObject("Enemy").AddComponent<Melee>();
+        e.Player = player;
+        e.Stats = new EnemyStats { attackRadius = 2f, pursuitThreshold = 1.5f, attackDelay = 1f, attackTimes = 1, speed = 3f };
+        e.Initialize(100, 100);
+        var list = states.Select(n => B.Asset<FSMState_SO>(n, "stateName", n)).ToList();
+        e.fsm = B.Asset<FSMGraph_SO>("Graph", "decisionTree", B.Asset<DecisionTree>("Tree", "Root", B.Asset<RootNode>("Root", "child", Leaf())), "States", list);
+        e.fsm.Initialize(e);
+        return e;
+    }
+
+    static DoNothing Leaf() => B.Asset<DoNothing>("Leaf");
+
+    static DecisionTreeNode Decide<T>(Enemy e, params object[] fields) where T : Decision
+    {
+        T d = B.Asset<T>(typeof(T).Name, fields);
+        d.TrueNode = B.Asset<DoNothing>("Yes");
+        d.FalseNode = B.Asset<DoNothing>("No");
+        d.Initialise(e);
+        return d;
+    }
+
+    static string Pick(DecisionTreeNode d) => d.MakeDecision().name;
+
+    [Fact]
+    public void FsmStartsIdleAndChangesStateByContainedNameOnce()
+    {
+        Melee e = Enemy(new Vector3(0, 0, 5), "Idle", "Attack", "Heal");
+        Assert.IsType<IdleState>(e.fsm.CurrentState);
+        e.fsm.ChangeState(B.Asset<FSMState_SO>("A", "stateName", "Attack"));
+        State attack = e.fsm.CurrentState;
+        Assert.IsType<AttackState>(attack);
+        e.fsm.ChangeState(B.Asset<FSMState_SO>("A", "stateName", "Attack"));
+        Assert.Same(attack, e.fsm.CurrentState);
+        // HealState derives from AttackState but only its own name matches "Heal".
+        e.fsm.ChangeState(B.Asset<FSMState_SO>("H", "stateName", "Heal"));
+        Assert.IsType<HealState>(e.fsm.CurrentState);
+        e.fsm.ChangeState(B.Asset<FSMState_SO>("P", "stateName", "Pursue"));
+        Assert.Null(e.fsm.CurrentState);
+    }
+
+    [Fact]
+    public void RangeKeepsHysteresisOutsidePursuit()
+    {
+        Melee e = Enemy(new Vector3(0, 0, 3), "Idle");
+        DecisionTreeNode inRange = Decide<IsPlayerInRange>(e);
+        Assert.Equal("Yes", Pick(inRange));
+        B.Set(e.fsm, "CurrentState", new PursueState());
+        Assert.Equal("No", Pick(inRange));
+        e.Player.transform.position = new Vector3(0, 0, 2);
+        Assert.Equal("Yes", Pick(inRange));
+        B.Set(e.fsm, "CurrentState", new IdleState());
+        e.Player.transform.position = new Vector3(0, 0, 3.6f);
+        Assert.Equal("No", Pick(inRange));
+    }
+
+    [Fact]
+    public void WeightedRollsFollowTheirWeights()
+    {
+        Melee e = Enemy(new Vector3(0, 0, 5), "Idle");
+        int Count(DecisionTreeNode d)
+        {
+            Random.InitState(7);
+            return Enumerable.Range(0, 1000).Count(_ => Pick(d) == "Yes");
+        }
+        Assert.InRange(Count(Decide<RandomOutput>(e, "falseProbability", 30, "trueProbability", 10)), 220, 280);
+        Assert.Equal(1000, Count(Decide<RandomOutput>(e)));
+        // True weighs 50 against 55 at 5 units; measuring doubles the distance weight.
+        DecisionTreeNode roulette = Decide<DinamicDistanceRoulette>(e, "weightTrue", 50);
+        Assert.InRange(Count(roulette), 440, 510);
+        B.Set(e.fsm, "CurrentState", new MeasureState());
+        Assert.InRange(Count(roulette), 280, 345);
+    }
+
+    [Fact]
+    public void WaitForAndHasBeenQuietComeTrueOnceAfterTheirTime()
+    {
+        Melee e = Enemy(new Vector3(0, 0, 5), "Idle");
+        DecisionTreeNode wait = Decide<WaitFor>(e, "waitingTime", 1f);
+        HasBeenQuiet quiet = B.Asset<HasBeenQuiet>("Quiet", "roamDelay", 1f);
+        var seen = new List<string>();
+        Engine.Frame(0.1f);
+        for (int i = 0; i < 6; i++)
+        {
+            seen.Add(Pick(wait) + (quiet.Invoke() ? "+" : "-"));
+            Engine.Frame(0.6f);
+        }
+        Assert.Equal(new[] { "No-", "No-", "Yes+", "No-", "No-", "Yes+" }, seen);
+    }
+
+    [Fact]
+    public void FlockingBehavioursSteerAsTheirSettingsSay()
+    {
+        Melee e = Enemy(new Vector3(0, 0, 10), "Idle");
+        Melee other = new GameObject("Other").AddComponent<Melee>();
+        other.Player = e.Player;
+        other.transform.position = new Vector3(1, 0, 0);
+        other.transform.rotation = Quaternion.Euler(0, 90, 0);
+        RoleFlockingController c = e.roleFlockingController;
+        var boids = new List<IBoid> { other };
+        c.separation.ChangeValues(new SeparationSettings { weight = 2f, separationRadius = 2f });
+        Assert.Equal(new Vector3(-1f, 0, 0), c.separation.GetDir(boids, e));
+        Assert.Equal(Vector3.zero, c.cohesion.GetDir(boids, e));
+        c.cohesion.IsActive = true;
+        c.cohesion.ChangeValues(new CohesionSettings { weight = 0.5f });
+        Assert.Equal(new Vector3(0.5f, 0, 0), c.cohesion.GetDir(boids, e));
+        c.alignment.ChangeValues(new AlignmentSettings { weight = 1f, smoothing = 0f });
+        Assert.True(Vector3.Distance(new Vector3(1f, 0, 0), c.alignment.GetDir(boids, e)) < 1e-4f);
+        // Melee head for their slot on the ring around the player (its radius becomes the attack radius), then orbit.
+        c.meleeEncircle.ChangeValues(new MeleeEncircleSettings { weight = 1f, encircleRadius = 3f, minSeparation = 0.5f, slotReachedThreshold = 0.5f });
+        Assert.Equal(3f, e.Stats.attackRadius);
+        Vector3 slot = c.meleeEncircle.GetDir(new List<IBoid>(), e);
+        Assert.True(Vector3.Distance(slot, new Vector3(0, 0, 1)) < 1e-4f, slot.ToString());
+        e.transform.position = new Vector3(0, 0, 12.8f);
+        Vector3 orbit = c.meleeEncircle.GetDir(new List<IBoid>(), e);
+        Assert.True(Mathf.Abs(orbit.x) > 0.99f, orbit.ToString());
+    }
+
+    [Fact]
+    public void HealthEventsAndDamageSigns()
+    {
+        var health = new HealthSystem.Health(50);
+        var log = new List<string>();
+        health.OnDamage += (b, a) => log.Add($"-{b}>{a}");
+        health.OnHeal += (b, a) => log.Add($"+{b}>{a}");
+        health.OnDeath += () => log.Add("dead");
+        health.TakeDamage(20);
+        health.Heal(100);
+        health.SetHP(10, false);
+        health.TakeDamage(-5);
+        health.TakeDamage(30);
+        health.TakeDamage(5);
+        Assert.Equal(new[] { "-50>30", "+30>50", "-10>0", "dead" }, log);
+        // Zero damage heals nothing; negative damage heals by its size.
+        Melee e = Enemy(Vector3.zero, "Idle");
+        e.Initialize(100, 80);
+        e.TakeDamage(0, Vector3.zero);
+        e.TakeDamage(-5, Vector3.zero);
+        Assert.Equal(85, e.Health.HP);
+    }
+
+    [Fact]
+    public void BlockRefundsAndParriesInCombat()
+    {
+        Play.Run("game", ToCombat);
+        Melee fighter = Object.FindObjectsByType<Melee>(FindObjectsSortMode.None).Single();
+        Player player = Object.FindObjectsByType<Player>(FindObjectsSortMode.None).Single();
+        fighter.SetBlock(true);
+        fighter.TakeDamage(20, player.transform.position);
+        Assert.Equal(88, fighter.Health.HP);
+        fighter.SetBlock(false);
+        fighter.TakeDamage(20, player.transform.position);
+        Assert.Equal(68, fighter.Health.HP);
+        // The fighter's blade on a parrying player: no damage, the fighter is stunned and the parry attack answers.
+        B.Set(player, "isParrying", true);
+        Weapon blade = fighter.GetComponent<EnemyParametersLocator>().weapon;
+        blade.gameObject.SendMessage("OnTriggerExit", player.GetComponent<CharacterController>());
+        Assert.Equal(100, player.Health.HP);
+        Assert.True((bool)B.Get(fighter, "isStunned"));
+        Assert.Equal("ParryAttack", player.GetComponent<Animator>().CurrentStateName);
+        // The parrying player's blade deals double.
+        ((Weapon)B.Get(player, "weapon")).gameObject.SendMessage("OnTriggerExit", fighter.GetComponent<Collider>());
+        Assert.Equal(28, fighter.Health.HP);
+        player.FinishedParry();
+        Host.Frames(2);
+        Assert.False((bool)B.Get(fighter, "isStunned"));
+    }
 }
