@@ -237,5 +237,5 @@ public static partial class Content
     static DecisionTreeNode BossTree() =>
         If<IsPlayerInRange>(
             When<IsGapClosing>(Go("Attack"), Go("Pursue")),
-            If<WaitFor>(Go("Attack"), When<HasAttacked>(Nothing(), When<IsMoving>(Nothing(), Go("Pursue"))), "waitingTime", 3f));
+            If<WaitFor>(Go("Attack"), When<HasAttacked>(Nothing(), When<IsMoving>(Nothing(), Go("Pursue"))), "waitingTime", 1.5f));
 }

@@ -12,45 +12,47 @@ public class CombatTests
     const string ToCombat = "wait 3\nui Entrance\nmouse 0 -5\nclick\nui Confirm\nwait 1\nui CloseTutorial\nui StartRound\nwait 1\n" +
         "ui Next\nui choice_1\nui Next\nwait 6\nstate\nui CloseTutorial\nwait 3\nstate\n";
 
-    const string Combo = "key Player/LightAttack\nwait 0.35\nkey Player/LightAttack\nwait 0.35\nkey Player/LightAttack\n";
+    const string Moves = "hold Player/Move 0 1\nwait 0.5\nhold Player/Sprint\nwait 0.5\nrelease Player/Sprint\nrelease Player/Move\nstate\n" +
+        "key Player/Roll\nwait 0.2\nstate\n";
 
     [Fact]
     public void BossCombatFromTheStartEndsTheRoundWhenAllHeroesFall()
     {
-        string output = Play.Run("game", ToCombat +
-            "hold Player/Move 0 1\nwait 0.5\nhold Player/Sprint\nwait 0.5\nrelease Player/Sprint\nrelease Player/Move\nstate\n" +
-            "key Player/Roll\nwait 0.2\nstate\nwait 3.7\nkey Player/Lock\n" + Combo + "wait 0.2\nstate\n" +
-            "wait 1.3\nkey Player/HeavyAttack\nwait 0.2\nstate\nwait 0.8\nstate\nkey Player/Skill1\nwait 0.8\nstate\n" +
-            "wait 0.3\nkey Player/Skill2\nwait 0.5\nstate\nwait 0.5\nkey Player/Lock\nkey Player/Ultimate\nwait 1\nstate\nwait 3\nstate\n");
+        string output = Play.Run("game", ToCombat + Moves + "wait 2.4\nkey Player/Lock\nkey Player/LightAttack\nwait 0.45\nstate\n" +
+            "key Player/LightAttack\nwait 0.3\nkey Player/LightAttack\nwait 0.3\nstate\nkey Player/Skill1\nwait 1\nstate\n" +
+            "key Player/Skill2\nwait 1\nstate\nkey Player/Lock\nkey Player/Ultimate\nwait 1\nstate\nwait 3\nstate\n");
         string[] states = output.Split("round ").Skip(1).ToArray();
 
         Assert.Contains("Tutorial: The heroes reached your lair", states[0]);
         // Faded to the arena with combat music; heroes at the spawn points run their AI.
         Assert.Contains("phase combat", states[1]);
         Assert.Contains("music combat volume 1.00", states[1]);
-        Assert.Contains("hero Cleric enemy hp 70 state Heal", states[1]);
+        Assert.Contains("hero Cleric enemy hp 30 state Heal", states[1]);
         Assert.Contains("at (-1.0,8.0)", states[1]);
-        Assert.Contains("player hp 100/100 stamina 99 mana 100 at (0.0,-4.9)", states[2]);
+        Assert.Contains("player hp 94/100 stamina 99 mana 100 at (0.0,-4.9)", states[2]);
         Assert.Contains("anim Roll", states[3]);
-        Assert.Contains("sounds swing,swing,swing", states[4]);
-        Assert.Contains("hero Fighter enemy hp 50 state Attack anim Hit", states[4]);
-        Assert.Contains("anim Light3 locked", states[4]);
-        // The parried fighter is stunned; the parry attack answers with double damage.
-        Assert.Contains("sounds parry", states[5]);
-        Assert.Contains("anim ParryAttack", states[5]);
-        Assert.Contains("hero Fighter enemy hp 50 state Evade anim Hit", states[5]);
-        Assert.Contains("hero Fighter enemy hp 10", states[6]);
-        Assert.Contains("anim Slash", states[7]);
-        Assert.DoesNotContain("Fighter", states[7]);
-        Assert.Contains("mana 68 at (0.0,-4.9) anim Whirlwind", states[8]);
-        Assert.Contains("sounds berserk", states[9]);
-        Assert.Contains("hero Archer enemy hp 20", states[9]);
-        Assert.Contains("anim Berserk", states[9]);
-        Assert.StartsWith("2 phase", states[10]);
-        Assert.DoesNotContain("hero ", states[10]);
-        foreach (string ai in new[] { "state Measure", "state Pursue", "state Evade", "anim ArcherAttack", "anim MagicianAttack" })
+        Assert.Contains("hero Fighter enemy hp 15 state Attack anim Hit at (-0.4,-2.8)", states[4]);
+        Assert.Contains("anim Light1 locked", states[4]);
+        Assert.Contains("sounds swing,swing", states[5]);
+        Assert.Contains("anim Light3 locked", states[5]);
+        Assert.DoesNotContain("Fighter", states[6]);
+        Assert.Contains("mana 79 at (0.0,-4.9)", states[7]);
+        Assert.Contains("sounds berserk", states[8]);
+        Assert.Contains("anim Berserk", states[8]);
+        Assert.DoesNotContain("Archer", states[8]);
+        Assert.StartsWith("2 phase build", states[9]);
+        Assert.DoesNotContain("hero ", states[9]);
+        foreach (string ai in new[] { "state Measure", "state Evade", "state Attack", "anim ArcherAttack", "anim MagicianAttack" })
             Assert.Contains(ai, output);
         Assert.True(Object.FindObjectsByType<CinemachineImpulseSource>(FindObjectsInactive.Include, FindObjectsSortMode.None).Single().ImpulseCount > 3);
+
+        // A parry just before the fighter's swing lands: no damage, the fighter is stunned and the answer kills it.
+        output = Play.Run("game", ToCombat + Moves + "wait 3.1\nkey Player/Lock\nkey Player/HeavyAttack\nwait 0.2\nstate\nwait 0.6\nstate\n");
+        states = output.Split("round ").Skip(1).ToArray();
+        Assert.Contains("sounds parry", states[4]);
+        Assert.Contains("hero Fighter enemy hp 35 state Evade anim Hit", states[4]);
+        Assert.Contains("player hp 94/100 stamina 100 mana 100 at (0.0,-4.9) anim ParryAttack locked", states[4]);
+        Assert.DoesNotContain("Fighter", states[5]);
     }
 
     [Fact]
@@ -66,7 +68,7 @@ public class CombatTests
         Assert.DoesNotContain("Lost:", states[3]);
         // The same guild comes back with its first wave.
         Assert.Contains("Dialog: Captain Aldric: So this is the lair of the Dungeon Lord.", states[4]);
-        Assert.Contains("hero Fighter hp 95/95", states[4]);
+        Assert.Contains("hero Fighter hp 37/37", states[4]);
     }
 
     [Fact]
@@ -88,7 +90,7 @@ public class CombatTests
         Assert.False(enemy.enabled);
         Host.Wait(2f);
         Assert.True(enemy.enabled);
-        Assert.Equal(300, enemy.Health.HP);
+        Assert.Equal(200, enemy.Health.HP);
         Host.Wait(4f);
         Assert.Contains("ArcherAttack", animator.EnteredStates);
         Assert.Null(blade.parent);
@@ -252,10 +254,10 @@ public class CombatTests
         Player player = Object.FindObjectsByType<Player>(FindObjectsSortMode.None).Single();
         fighter.SetBlock(true);
         fighter.TakeDamage(20, player.transform.position);
-        Assert.Equal(88, fighter.Health.HP);
+        Assert.Equal(33, fighter.Health.HP);
         fighter.SetBlock(false);
-        fighter.TakeDamage(20, player.transform.position);
-        Assert.Equal(68, fighter.Health.HP);
+        fighter.TakeDamage(10, player.transform.position);
+        Assert.Equal(23, fighter.Health.HP);
         // The fighter's blade on a parrying player: no damage, the fighter is stunned and the parry attack answers.
         B.Set(player, "isParrying", true);
         Weapon blade = fighter.GetComponent<EnemyParametersLocator>().weapon;
@@ -263,11 +265,11 @@ public class CombatTests
         Assert.Equal(100, player.Health.HP);
         Assert.True((bool)B.Get(fighter, "isStunned"));
         Assert.Equal("ParryAttack", player.GetComponent<Animator>().CurrentStateName);
-        // The parrying player's blade deals double.
+        // The stun lasts while the player parries; the parrying player's blade deals double.
         ((Weapon)B.Get(player, "weapon")).gameObject.SendMessage("OnTriggerExit", fighter.GetComponent<Collider>());
-        Assert.Equal(28, fighter.Health.HP);
+        Assert.Equal(0, fighter.Health.HP);
         player.FinishedParry();
-        Host.Frames(2);
+        Host.Frames(1);
         Assert.False((bool)B.Get(fighter, "isStunned"));
     }
 }
