@@ -38,8 +38,14 @@ public static class StateReport
         UIPage page = ((System.Collections.Generic.List<UIPage>)B.Get(Find<BuildingUIService>(), "pages")).FirstOrDefault(p => p.page.activeSelf);
         o.WriteLine($"page {page?.name ?? "none"}");
         Tools.Pause(o);
-        foreach (string panel in new[] { "ConfirmationDialog/Message", "Notification/Text", "Tutorial/Text", "Dialog/Line", "GainedPanel/Souls" })
+        foreach (string panel in new[] { "ConfirmationDialog/Message", "Notification/Text", "Tutorial/Text" })
             if (Text("Main/Canvas/" + panel) is string t) o.WriteLine($"{panel.Split('/')[0]}: {t}");
+        if (Text("Main/Canvas/Dialog/Line") is string line)
+            o.WriteLine($"Dialog: {Text("Main/Canvas/Dialog/Speaker")}: {line}{Buttons("Dialog/Choices")}");
+        if (Text("Main/Canvas/GainedPanel/Souls") is string souls)
+            o.WriteLine($"Gained: gold {Text("Main/Canvas/GainedPanel/Gold")} souls {souls} heroic {Text("Main/Canvas/GainedPanel/HeroicSouls")}");
+        if (Shown("Main/Canvas/LostPage")) o.WriteLine($"Lost:{Buttons("LostPage")}");
+        if (Shown("Main/Canvas/SkillTree")) o.WriteLine($"SkillTree:{Buttons("SkillTree/Skills")}");
         ResourcesService res = Find<ResourcesService>();
         LevelService lvl = Find<LevelService>();
         o.Write($"souls {res.Souls} heroic {res.HeroicSouls} gold {res.Gold}");
@@ -86,13 +92,28 @@ public static class StateReport
             Hero h = hero.GetComponent<Hero>();
             Enemy e = hero.GetComponent<Enemy>();
             Vector3 p = hero.transform.position;
-            string state = e != null && e.enabled ? $"enemy hp {e.Health?.HP}" : $"hp {h.Stats.health}/{h.Stats.maxHealth} mana {h.Stats.mana:0}";
+            string state = e != null && e.enabled ? $"enemy hp {e.Health?.HP} {Ai(e)}" : $"hp {h.Stats.health}/{h.Stats.maxHealth} mana {h.Stats.mana:0} speed {h.Stats.speed:0}";
             o.WriteLine($"hero {h.heroClass} {state} at ({p.x:0.0},{p.z:0.0})");
         }
+        if (GameManager.Instance.RoundStarted)
+            foreach (UnitController u in Object.FindObjectsByType<UnitController>(FindObjectsInactive.Include, FindObjectsSortMode.None))
+                o.WriteLine($"unit {u.slotData.name} {(u.IsDead ? "dead" : $"hp {u.Stats.health}/{u.Stats.maxHealth} mana {u.Stats.mana:0}")}");
         Player player = Find<Player>();
         if (player != null && player.gameObject.activeInHierarchy)
-            o.WriteLine($"player hp {player.Health.HP}/{player.Health.MaxHP} stamina {player.PlayerStats.Stamina:0}");
+        {
+            Vector3 p = player.transform.position;
+            string locked = ((LockOnTarget)B.Get(player, "lockAbility")).IsTargeting() ? " locked" : "";
+            o.WriteLine($"player hp {player.Health.HP}/{player.Health.MaxHP} stamina {player.PlayerStats.Stamina:0} mana {player.PlayerStats.Mana:0}" +
+                $" at ({p.x:0.0},{p.z:0.0}) anim {player.GetComponent<Animator>().CurrentStateName}{locked}");
+        }
     }
+
+    // The enemy's FSM state and animation.
+    static string Ai(Enemy e) => $"state {e.fsm?.CurrentState?.GetType().Name.Replace("State", "") ?? "none"} anim {((Animator)B.Get(e, "animator"))?.CurrentStateName}";
+
+    // The active buttons under that canvas object, by name.
+    static string Buttons(string path) => GameObject.Find("Main/Canvas/" + path) is GameObject go
+        ? string.Concat(go.transform.Cast<Transform>().Where(t => t.gameObject.activeSelf).Select(t => t.GetComponentInChildren<TMP_Text>()?.text is string label && label != t.name ? $" [{t.name}: {label}]" : $" [{t.name}]")) : "";
 
     static string Held(PlaceableObject held)
     {
