@@ -19,12 +19,15 @@ public static class StateReport
         return go != null && go.activeInHierarchy ? go.GetComponent<TMP_Text>().text : null;
     }
 
+
     public static void Print(TextWriter o)
     {
         GameManager gm = GameManager.Instance;
         if (gm == null)
         {
-            o.WriteLine("no game");
+            if (RoomBuilderUI.Instance != null) Tools.RoomBuilder(o);
+            else if (Find<RollingCredits>() is RollingCredits credits) o.WriteLine($"credits y {((RectTransform)credits.transform).anchoredPosition.y:0}");
+            else o.WriteLine("no game");
             return;
         }
         Scene boss = SceneManager.GetSceneByName("Boss");
@@ -34,13 +37,14 @@ public static class StateReport
         ServiceLocator sl = ServiceLocator.Instance;
         UIPage page = ((System.Collections.Generic.List<UIPage>)B.Get(Find<BuildingUIService>(), "pages")).FirstOrDefault(p => p.page.activeSelf);
         o.WriteLine($"page {page?.name ?? "none"}");
+        Tools.Pause(o);
         foreach (string panel in new[] { "ConfirmationDialog/Message", "Notification/Text", "Tutorial/Text" })
             if (Text("Main/Canvas/" + panel) is string t) o.WriteLine($"{panel.Split('/')[0]}: {t}");
         if (Text("Main/Canvas/Dialog/Line") is string line)
             o.WriteLine($"Dialog: {Text("Main/Canvas/Dialog/Speaker")}: {line}{Buttons("Dialog/Choices")}");
         if (Text("Main/Canvas/GainedPanel/Souls") is string souls)
             o.WriteLine($"Gained: gold {Text("Main/Canvas/GainedPanel/Gold")} souls {souls} heroic {Text("Main/Canvas/GainedPanel/HeroicSouls")}");
-        if (Text("Main/Canvas/LostPage/Text") is string lost) o.WriteLine($"Lost: {lost}{Buttons("LostPage")}");
+        if (Shown("Main/Canvas/LostPage")) o.WriteLine($"Lost:{Buttons("LostPage")}");
         if (Shown("Main/Canvas/SkillTree")) o.WriteLine($"SkillTree:{Buttons("SkillTree/Skills")}");
         ResourcesService res = Find<ResourcesService>();
         LevelService lvl = Find<LevelService>();
@@ -56,8 +60,14 @@ public static class StateReport
         if (sounds != "") o.WriteLine($"sounds {sounds}");
         BuildingStateService bs = sl.AccessService<BuildingStateService>();
         if (bs != null) o.WriteLine($"mode {bs.currentMode?.GetType().Name ?? "none"}" +
-            $"{(BuildingSystem.Instance.placingObject != null ? " holding " + BuildingSystem.Instance.placingObject.name : "")}" +
-            $"{(bs.currentMode is PlaceSlotsMode { placingComponent: GameObject held } ? $" holding {held.name} yaw {held.transform.eulerAngles.y:0} tint {Tint(held)}" : "")}");
+            $"{(BuildingSystem.Instance.placingObject != null ? Held(BuildingSystem.Instance.placingObject) : "")}" +
+            $"{(bs.currentMode is PlaceSlotsMode { placingComponent: GameObject held } ? $" holding {held.name} yaw {held.transform.eulerAngles.y:0} tint {Tint(held.GetComponent<TransparentController>().rend.material.color)}" : "")}");
+        if (CameraMovement.Instance != null && CameraMovement.Instance.isActiveAndEnabled)
+        {
+            Transform rig = CameraMovement.Instance.transform;
+            float zoom = ((Unity.Cinemachine.CinemachinePositionComposer)B.Get(CameraMovement.Instance, "cam")).CameraDistance;
+            o.WriteLine($"camera ({rig.position.x:0.0},{rig.position.z:0.0}) yaw {rig.eulerAngles.y:0} zoom {zoom:0.0}");
+        }
         RoomGraphService graph = sl.AccessService<RoomGraphService>();
         if (graph != null)
         {
@@ -109,11 +119,13 @@ public static class StateReport
     static string Buttons(string path) => GameObject.Find("Main/Canvas/" + path) is GameObject go
         ? string.Concat(go.transform.Cast<Transform>().Where(t => t.gameObject.activeSelf).Select(t => t.GetComponentInChildren<TMP_Text>()?.text is string label && label != t.name ? $" [{t.name}: {label}]" : $" [{t.name}]")) : "";
 
-    static string Tint(GameObject held)
+    static string Held(PlaceableObject held)
     {
-        Color c = held.GetComponent<TransparentController>().rend.material.color;
-        return c.r > 0.5f ? (c.g > 0.5f ? "white" : "red") : c.g > 0.5f ? "green" : "other";
+        Vector3Int cell = BuildingSystem.Instance.gridLayout.WorldToCell(held.transform.position);
+        return $" holding {held.name} cell ({cell.x},{cell.y}) yaw {held.transform.eulerAngles.y:0} tint {Tint(held.floors[0].material.color)}";
     }
+
+    static string Tint(Color c) => c.a < 1f ? (c.g > c.r ? "green" : c.b < 0.5f ? "red" : "white") : "none";
 
     static T Find<T>() where T : Component => Object.FindObjectsByType<T>(FindObjectsSortMode.None).FirstOrDefault();
 }
