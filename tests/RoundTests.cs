@@ -32,7 +32,8 @@ public class RoundTests
 
         Assert.StartsWith("Round cannot be started\n", output);
         string[] s = States(output);
-        Assert.Contains("round 1 phase round\npage none\nDialog: Captain Aldric: So this is the lair of the Dungeon Lord.\n", s[0]);
+        Assert.StartsWith("round 1 phase round\npage none\n", s[0]);
+        Assert.Contains("\nDialog: Captain Aldric: So this is the lair of the Dungeon Lord.\n", s[0]);
         Assert.Equal(3, Regex.Matches(s[0], @"hero \w+ hp \d+/\d+ mana 0 speed \d at \(-?\d\.5,-12\.0\)").Count);
         Assert.Contains("Dialog: Captain Aldric: How do we go in? [choice_1: Charge!] [choice_2: Carefully.]\n", s[1]);
         Assert.Contains("Dialog: Captain Aldric: Stay together and watch for traps.\n", s[2]);
@@ -86,8 +87,10 @@ public class RoundTests
         Assert.Contains("Group was killed\n", s[2]);
         Assert.Contains("unit SkeletonFighter hp", s[0]);
         Assert.DoesNotContain("unit SkeletonFighter hp 60/60", s[2]);
-        Assert.Contains("round 2 phase build\npage build_mode\nGained: gold 30 souls 60 heroic 0\nsouls 65 heroic 0 gold 30 level 1 xp 75/100", s[3]);
-        Assert.Contains("round 2 phase round\npage none\nDialog: Vessa the Smuggler: Psst... a smugglers' caravan passes by. Care to trade?\n", s[4]);
+        Assert.StartsWith("round 2 phase build\npage build_mode\n", s[3]);
+        Assert.Contains("\nGained: gold 30 souls 60 heroic 0\nsouls 65 heroic 0 gold 30 level 1 xp 75/100", s[3]);
+        Assert.StartsWith("round 2 phase round\npage none\n", s[4]);
+        Assert.Contains("\nDialog: Vessa the Smuggler: Psst... a smugglers' caravan passes by. Care to trade?\n", s[4]);
         // The caravan stands at the entrance room's own place.
         Assert.Single(Regex.Matches(s[4], @"hero \w+ hp .* at \(0\.0,-11\.0\)"));
         Assert.Contains("unit SkeletonFighter hp 60/60 mana 0\n", s[4]);
