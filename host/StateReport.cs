@@ -92,7 +92,10 @@ public static class StateReport
             Hero h = hero.GetComponent<Hero>();
             Enemy e = hero.GetComponent<Enemy>();
             Vector3 p = hero.transform.position;
-            string state = e != null && e.enabled ? $"enemy hp {e.Health?.HP} {Ai(e)}" : $"hp {h.Stats.health}/{h.Stats.maxHealth} mana {h.Stats.mana:0} speed {h.Stats.speed:0}";
+            // In combat an enemy not yet enabled (the boss's entrance) shows only its animation.
+            string state = e != null && e.enabled ? $"enemy hp {e.Health?.HP} {Ai(e)}"
+                : e != null && !h.enabled ? $"enemy off anim {((Animator)B.Get(e, "animator"))?.CurrentStateName}"
+                : $"hp {h.Stats.health}/{h.Stats.maxHealth} mana {h.Stats.mana:0} speed {h.Stats.speed:0}";
             o.WriteLine($"hero {h.heroClass} {state} at ({p.x:0.0},{p.z:0.0})");
         }
         if (GameManager.Instance.RoundStarted)
