@@ -214,7 +214,7 @@ namespace UnityEngine
             if (!this || !gameObject.activeInHierarchy) return false;
             foreach (Component c in gameObject.GetComponents<MonoBehaviour>())
             {
-                MethodInfo m = Find(c.GetType(), e.functionName);
+                MethodInfo m = Engine.MessageMethod(c.GetType(), e.functionName);
                 if (m == null) continue;
                 ParameterInfo[] ps = m.GetParameters();
                 object[] args;
@@ -229,21 +229,9 @@ namespace UnityEngine
                     else if (t == typeof(AnimationEvent)) args = new object[] { e };
                     else continue;
                 }
-                try { m.Invoke(c, args); }
-                catch (TargetInvocationException x) { Debug.LogException(x.InnerException ?? x); }
+                Engine.Invoke(c, e.functionName, args ?? Array.Empty<object>());
             }
             return version == v && this;
-        }
-
-        static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
-
-        static MethodInfo Find(Type type, string name)
-        {
-            if (methods.TryGetValue((type, name), out var m)) return m;
-            for (Type t = type; t != null && m == null; t = t.BaseType)
-                foreach (var mi in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (mi.Name == name && mi.GetParameters().Length <= 1) { m = mi; break; }
-            return methods[(type, name)] = m;
         }
     }
 

@@ -160,6 +160,8 @@ namespace UnityEngine
 
         static void Send(Component c, string name) => Invoke(c, name, Array.Empty<object>());
 
+        internal static MethodInfo MessageMethod(Type type, string name) => Lookup(type, name)?.method;
+
         internal static bool Invoke(object target, string name, object[] args)
         {
             var msg = Lookup(target.GetType(), name);
