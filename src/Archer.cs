@@ -10,6 +10,8 @@ public class Archer : Ranged
         if (_currentMana >= _maxMana)
         {
             PlaySkill();
+            // The skill has no animation to finish the attack, so it ends here.
+            FinishedAttacking();
             return;
         }
 

@@ -82,13 +82,15 @@ public class BuildingSystem : MonoBehaviour
     }
 
     /// <summary>
-    /// Each call adds the handlers again. Two Bind calls with no Unbind between them make Rotate
-    /// and Cancel fire twice per press.
+    /// The handlers are removed before they are added, so Bind calls with no Unbind between them
+    /// keep one of each and a press fires once.
     /// </summary>
     public void Bind()
     {
         inputs.Building.Enable();
+        inputs.Building.Rotate.performed -= Rotate;
         inputs.Building.Rotate.performed += Rotate;
+        inputs.Building.Cancel.performed -= CancelPerformed;
         inputs.Building.Cancel.performed += CancelPerformed;
         
     }

@@ -303,9 +303,8 @@ public abstract class Enemy : Character, IBoid {
 
         bool isDamage = after < before;
 
-        // Uses the pre-block value of after; the SetHP above presumably raises its own event that
-        // redraws the bar.
-        float normalized = (float)after / Health.MaxHP;
+        // Drawn from the current HP, so a blocked hit shows the health left after the refund.
+        float normalized = (float)Health.HP / Health.MaxHP;
 
         if (healthBarInstant != null)
             healthBarInstant.value = normalized;

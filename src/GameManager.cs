@@ -296,6 +296,10 @@ public class GameManager : MonoBehaviour
         bossObject.SetActive(false);
         builderObject.SetActive(true);
 
+        ServiceLocator.Instance.AccessService<RoomGraphService>().RestartSlots();
+        CameraMovement.Instance.movementEnabled = true;
+        StartCoroutine(CrossfadeMusic(builderMusic, 1f));
+
         GameEvents<OnRoundEnd>.Invoke(default);
 
         currentRound++;

@@ -82,9 +82,8 @@ public class GuildService : BaseService
         usedGuilds.Add(guilds[0]);
         guilds.RemoveAt(0);
 
-        // A new instance is never in the set by reference, so this branch only runs if the same
-        // object is added again.
-        if (usedGuildSet.Contains(currentGuild))
+        // The set holds the assets, so a guild drawn again is cleared and its dialogs dropped.
+        if (usedGuildSet.Contains(usedGuilds.Last()))
         {
             foreach (var w in currentGuild.waves) 
                 w.dialog = null;
@@ -93,7 +92,7 @@ public class GuildService : BaseService
         }
 
         else
-            usedGuildSet.Add(currentGuild);
+            usedGuildSet.Add(usedGuilds.Last());
     }
 
     /// <summary>

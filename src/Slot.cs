@@ -103,8 +103,9 @@ public class Slot : MonoBehaviour
         if (!isOccupied)
             return;
 
-        // Clearing always refunds the component's sell value, even when the object is kept.
-        ServiceLocator.Instance.AccessService<ResourcesService>().AddSouls(slotComponent.soulsOnSell);
+        // Clearing refunds the component's sell value, unless the object is kept to be moved.
+        if (!keepObject)
+            ServiceLocator.Instance.AccessService<ResourcesService>().AddSouls(slotComponent.soulsOnSell);
         isOccupied = false;
         slotComponent = null;
 

@@ -54,13 +54,16 @@ public class BuildTests
     [Fact]
     public void HeldRoomRotatesAndCancels()
     {
-        string output = Play.Run("game", Start + "ui Hall\nmouse 8.5 -4.5\nkey Building/Rotate\nwait 0.5\nstate\nkey Building/Cancel\nwait 0.2\nstate\n");
+        string output = Play.Run("game", Start + "ui Hall\nmouse 8.5 -4.5\nkey Building/Rotate\nwait 0.5\nstate\nkey Building/Cancel\nwait 0.2\nstate\n" +
+            "ui Hall\nkey Building/Rotate\nwait 0.5\nstate\n");
+        string[] states = output.Split("round 1 phase build");
 
-        Assert.Contains("holding Hall(Clone) cell (8,-5) yaw 90", output);
-        Assert.Contains("sounds rotate", output);
-        string last = Play.Last(output);
-        Assert.Contains("mode SelectMode\n", last);
-        Assert.DoesNotContain("Hall", last);
+        Assert.Contains("holding Hall(Clone) cell (8,-5) yaw 90", states[1]);
+        Assert.Contains("mode SelectMode\n", states[2]);
+        Assert.DoesNotContain("Hall", states[2]);
+        // One press, one sound, also after select mode was entered again.
+        Assert.Contains("sounds rotate\n", states[1]);
+        Assert.Contains("sounds rotate\n", states[3]);
     }
 
     [Fact]

@@ -58,17 +58,24 @@ public class CombatTests
     [Fact]
     public void PlayerDeathClearsThePartyKeepsTheGuildAndTheLostPageRespawns()
     {
-        string output = Play.Run("game", ToCombat + "wait 32\nstate\nui Respawn\nwait 1\nstate\nui StartRound\nwait 1\nstate\n");
+        // The Skeleton Fighter in the Hall falls, the rest of the party reaches the lair and the player stays idle.
+        string output = Play.Run("game", RoundTests.Rooms + RoundTests.Fighter + RoundTests.Dialog + "wait 16\nstate\nui CloseTutorial\n" +
+            "wait 35\nstate\nui Respawn\nwait 1\nstate\nhold Building/MoveCamera 1 0\nwait 1\nrelease Building/MoveCamera\nstate\n" +
+            "ui StartRound\nwait 1\nstate\n", 3);
         string[] states = output.Split("round ").Skip(1).ToArray();
 
-        Assert.Contains("player hp 0/100", states[2]);
-        Assert.Contains("Lost: [Text: You have fallen. The guild will come back.] [Respawn]", states[2]);
-        Assert.DoesNotContain("hero ", states[2]);
-        Assert.StartsWith("2 phase build\npage build_mode", states[3]);
-        Assert.DoesNotContain("Lost:", states[3]);
+        Assert.Contains("unit SkeletonFighter dead", states[0]);
+        Assert.Contains("player hp 0/100", states[1]);
+        Assert.Contains("Lost: [Text: You have fallen. The guild will come back.] [Respawn]", states[1]);
+        Assert.DoesNotContain("hero ", states[1]);
+        Assert.StartsWith("2 phase build\npage build_mode", states[2]);
+        Assert.DoesNotContain("Lost:", states[2]);
+        // The build phase is back as after a round: builder music, the camera pans, the units stand again.
+        Assert.Contains("music builder volume 1.00", states[2]);
+        Assert.Contains("camera (10.3,-11.0)", states[3]);
+        Assert.Contains("unit SkeletonFighter hp 60/60", states[4]);
         // The same guild comes back with its first wave.
         Assert.Contains("Dialog: Captain Aldric: So this is the lair of the Dungeon Lord.", states[4]);
-        Assert.Contains("hero Fighter hp 37/37", states[4]);
     }
 
     [Fact]
@@ -247,7 +254,7 @@ public class CombatTests
     }
 
     [Fact]
-    public void BlockRefundsAndParriesInCombat()
+    public void BlockRefundsParriesAndFullManaSkillsInCombat()
     {
         Play.Run("game", ToCombat);
         Melee fighter = Object.FindObjectsByType<Melee>(FindObjectsSortMode.None).Single();
@@ -255,6 +262,7 @@ public class CombatTests
         fighter.SetBlock(true);
         fighter.TakeDamage(20, player.transform.position);
         Assert.Equal(33, fighter.Health.HP);
+        Assert.Equal(33f / 35, fighter.GetComponent<EnemyParametersLocator>().healthBarInstant.value, 3);
         fighter.SetBlock(false);
         fighter.TakeDamage(10, player.transform.position);
         Assert.Equal(23, fighter.Health.HP);
@@ -271,5 +279,11 @@ public class CombatTests
         player.FinishedParry();
         Host.Frames(1);
         Assert.False((bool)B.Get(fighter, "isStunned"));
+        // A ranged hero at full mana plays its skill instead of the attack and goes on fighting.
+        Archer archer = Object.FindObjectsByType<Archer>(FindObjectsSortMode.None).Single();
+        B.Set(archer, "_currentMana", B.Get(archer, "_maxMana"));
+        archer.Attack(1);
+        Assert.False(archer.isAttacking);
+        Assert.Equal(0f, (float)B.Get(archer, "_currentMana"));
     }
 }

@@ -10,12 +10,12 @@ using Xunit;
 // The Hall (pivot 0,-6) meets the boss room's south door and the Entrance (0,-11) the Hall's south door.
 public class RoundTests
 {
-    const string Rooms = "wait 3\nui Hall\nmouse 0.5 -5.5\nclick\nui Confirm\nwait 1\nui CloseTutorial\nkey Building/Cancel\n" +
+    internal const string Rooms = "wait 3\nui Hall\nmouse 0.5 -5.5\nclick\nui Confirm\nwait 1\nui CloseTutorial\nkey Building/Cancel\n" +
         "ui Entrance\nmouse 0.5 -10.5\nclick\nui Confirm\nwait 1\nui CloseTutorial\n";
-    const string Fighter = "ui SkeletonFighter\nui CloseTutorial\nmouse -1.5 -7.5\nclick\nui Confirm\nwait 1\nkey Building/Cancel\n";
+    internal const string Fighter = "ui SkeletonFighter\nui CloseTutorial\nmouse -1.5 -7.5\nclick\nui Confirm\nwait 1\nkey Building/Cancel\n";
     // The tar pit fills the Hall's 2x1 slot, on the way to the boss room.
     const string TarPit = "ui TarPit\nui CloseTutorial\nmouse -1.5 -4.5\nclick\nui Confirm\nwait 1\nkey Building/Cancel\n";
-    const string Dialog = "ui StartRound\nwait 0.5\nui Next\nui choice_1\nui Next\n";
+    internal const string Dialog = "ui StartRound\nwait 0.5\nui Next\nui choice_1\nui Next\n";
     // Round 1 is lost in the Hall; after the gains the caravan wave starts by itself and is sent off.
     const string Wipe = Rooms + Fighter + TarPit + Dialog + "wait 4\nstate\nwait 4\nstate\nwait 4\nstate\nwait 6\nstate\n" +
         "ui Continue\nwait 1\nstate\nui Next\nwait 0.5\nstate\nui LeaveCaravan\nwait 3\nstate\n";
@@ -274,7 +274,7 @@ public class RoundTests
     }
 
     static GuildSO Guild(string name, params int[] waveSizes) => B.Asset<GuildSO>(name, "guildName", name,
-        "waves", waveSizes.Select(n => new Wave { heroes = new HeroDataSO[n].ToList() }).ToList());
+        "waves", waveSizes.Select(n => new Wave { heroes = new HeroDataSO[n].ToList(), dialog = B.Asset<DialogSO>(name) }).ToList());
 
     [Fact]
     public void GuildsUseTheirWavesInTurnRotateWhenSpentAndADiscardedOneComesBack()
@@ -288,20 +288,26 @@ public class RoundTests
         go.SetActive(true);
         void RoundEnd() => typeof(GuildService).GetMethod("HandleRoundEnd", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(guilds, null);
 
-        var sizes = new List<(string, int)>();
+        (string, int, bool, bool) Drawn() => (guilds.CurrentGuild.guildName, guilds.GetWave().heroes.Count, guilds.CurrentGuild.cleared, guilds.CurrentWave.dialog != null);
+        // Lost on its first run, the guild comes back as a first run.
+        guilds.DiscardCurrentGuild();
+        RoundEnd();
+        var sizes = new List<(string, int, bool, bool)>();
         for (int i = 0; i < 4; i++)
         {
-            sizes.Add((guilds.CurrentGuild.guildName, guilds.GetWave().heroes.Count));
+            sizes.Add(Drawn());
             RoundEnd();
         }
-        Assert.Equal(new[] { ("First", 1), ("First", 2), ("Second", 3), ("First", 1) }, sizes);
+        // A guild drawn again is cleared and plays without its dialogs.
+        Assert.Equal(new[] { ("First", 1, false, true), ("First", 2, false, true), ("Second", 3, false, true), ("First", 1, true, false) }, sizes);
         // The assets keep their waves: each guild is used as a copy.
         Assert.Equal((2, 1), (first.waves.Count, second.waves.Count));
 
+        // Lost once cleared, it comes back cleared.
         guilds.DiscardCurrentGuild();
         Assert.Null(guilds.GetNextWave());
         RoundEnd();
-        Assert.Equal(("First", 1), (guilds.CurrentGuild.guildName, guilds.GetWave().heroes.Count));
+        Assert.Equal(("First", 1, true, false), Drawn());
     }
 
     [Fact]

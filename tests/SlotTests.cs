@@ -38,11 +38,11 @@ public class SlotTests
         string output = Play.Run("game", Hall + Fighter + "key Building/Cancel\nmouse -1.5 4.5\nclick\nwait 0.2\nstate\n" +
             "mouse 1.5 7.5\nclick\nwait 1\nui CloseTutorial\nstate\nclick\nwait 0.2\nmouse 1 5\nkey Building/Cancel\nwait 0.5\nstate\n");
 
-        Assert.Matches(@"page move_slots_mode\n(pause.*\n)?souls 105 ", output);
+        Assert.Matches(@"page move_slots_mode\n(pause.*\n)?souls 90 ", output);
         Assert.Contains("slots [L0:free(glow) L2:SkeletonFighter L3:free(glow)]", output);
         Assert.Contains("mode SelectMode\n", Play.Last(output));
         Assert.EndsWith("room Hall(Clone) Normal cell (0,6) yaw 0 links [] slots [L0:free(glow) L2:SkeletonFighter L3:free(glow)]\n", output);
-        Assert.Contains("souls 120 ", output.Substring(output.LastIndexOf("round 1")));
+        Assert.Contains("souls 90 ", output.Substring(output.LastIndexOf("round 1")));
         Transform unit = HallSlot(1).instancedSlot.transform;
         Assert.True(Vector3.Distance(new Vector3(1.5f, 0.85f, 7.5f), unit.position) < 1e-3f);
         Assert.True(unit.GetComponent<Collider>().enabled);
@@ -116,7 +116,7 @@ public class SlotTests
         room.slots[1].ClearSlot();
         Host.Frames(1);
 
-        Assert.Equal(200 + 2 * fighter.soulsOnSell, res.Souls);
+        Assert.Equal(200 + fighter.soulsOnSell, res.Souls);
         Assert.True(kept != null);
         Assert.True(dropped == null);
         Assert.All(room.slots, s => Assert.False(s.isOccupied));
