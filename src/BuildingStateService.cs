@@ -44,11 +44,16 @@ public class BuildingStateService : BaseService
     {
         base.Unregister();
         
-        // BuildingSystem.Instance must still exist here; currentMode is then nulled so no further
-        // events or updates reach a mode.
+        // BuildingSystem.Instance must still exist here; the current mode then exits and is nulled
+        // so its bindings are released and no further events or updates reach a mode.
         BuildingSystem.Instance.Cancel();
-        currentMode = null;
+        SetMode(null);
         inputs.Building.Disable();
+    }
+
+    private void OnDestroy()
+    {
+        inputs.Dispose();
     }
 
     public void SetMode(IBuildingMode mode)

@@ -262,13 +262,14 @@ public class CameraMovement : MonoBehaviour
             return;
 
         float zoomInput = inputs != null ? inputs.Building.Zoom.ReadValue<float>() : 0f;
-        if (Mathf.Approximately(zoomInput, 0f)) return;
-
-        float sens = SettingsManager.Instance ? SettingsManager.Instance.GetTempBuildingSensitivity() : 1f;
-        // The target builds from the current distance, not the last target. Holding zoom input
-        // moves the target each frame, and the lerp eases toward it.
-        targetZoom = cam.CameraDistance - zoomInput * zoomSpeed * sens;
-        targetZoom = Mathf.Clamp(targetZoom, minZoom, maxZoom);
+        if (!Mathf.Approximately(zoomInput, 0f))
+        {
+            float sens = SettingsManager.Instance ? SettingsManager.Instance.GetTempBuildingSensitivity() : 1f;
+            // The target builds from the current distance, not the last target. Holding zoom input
+            // moves the target each frame, and the lerp eases toward it, also after the input stops.
+            targetZoom = cam.CameraDistance - zoomInput * zoomSpeed * sens;
+            targetZoom = Mathf.Clamp(targetZoom, minZoom, maxZoom);
+        }
         cam.CameraDistance = Mathf.Lerp(cam.CameraDistance, targetZoom, zoomLerpSpeed * Time.deltaTime);
     }
     #endregion

@@ -23,7 +23,7 @@ public class PlaceSlotsMode : IBuildingMode
     public bool Enter()
     {
         // A fresh action map per entry, so Cancel and Rotate are bound only while this mode is
-        // active and unbound again in Exit.
+        // active and unbound and disposed again in Exit.
         inputs = new InputSystem_Actions();
         inputs.Building.Enable();
         inputs.Building.Cancel.performed += OnCancel;
@@ -79,6 +79,7 @@ public class PlaceSlotsMode : IBuildingMode
         inputs.Building.Cancel.performed -= OnCancel;
         
         inputs.Building.Rotate.performed -= OnRotate;
+        inputs.Dispose();
         ServiceLocator.Instance.AccessService<BuildingUIService>().ChangePage("build_mode");
         BuildingSystem.Instance.Bind();
         BuildingSystem.Instance.HideGrid();
@@ -160,10 +161,10 @@ public class PlaceSlotsMode : IBuildingMode
                 {
                     resourcesService.RemoveSouls(slotComponent.soulsOnBuy);
                     transparentController.SetOriginal();
-                    placingComponent.GetComponent<Collider>().enabled = true;
-                    selectedSlot.AssignToSlot(slotComponent, placingComponent);
+                    savedComponent.GetComponent<Collider>().enabled = true;
+                    selectedSlot.AssignToSlot(slotComponent, savedComponent);
                     selectedSlot.RefreshEffect();
-                    SlotController sc = placingComponent.GetComponent<SlotController>();
+                    SlotController sc = savedComponent.GetComponent<SlotController>();
                     // Cleared before StartPlacingComponent so the placed object is not destroyed
                     // as a leftover ghost.
                     placingComponent = null;

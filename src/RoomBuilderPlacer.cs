@@ -256,7 +256,8 @@ public class RoomBuilderPlacer : MonoBehaviour
                     Vector3 max = placingTile.transform.InverseTransformPoint(ren.bounds.max);
                     if (first)
                     {
-                        totalBounds.SetMinMax(min, max);
+                        // A turned tile swaps the corners' components, so each is sorted first.
+                        totalBounds.SetMinMax(Vector3.Min(min, max), Vector3.Max(min, max));
                         first = false;
                     }
                     else

@@ -105,8 +105,8 @@ public class RoomBuilderUI : MonoBehaviour
             combinedBounds.Encapsulate(renderers[i].bounds);
         }
 
-        Vector3 localCenter = floorsParent.InverseTransformPoint(combinedBounds.center);
-        Vector3 localSize = floorsParent.InverseTransformVector(combinedBounds.size);
+        Vector3 localCenter = currentRoom.transform.InverseTransformPoint(combinedBounds.center);
+        Vector3 localSize = currentRoom.transform.InverseTransformVector(combinedBounds.size);
 
         BoxCollider collider = currentRoom.GetComponent<BoxCollider>();
 

@@ -53,6 +53,12 @@ public class CombatTests
         Assert.Contains("hero Fighter enemy hp 35 state Evade anim Hit", states[4]);
         Assert.Contains("player hp 94/100 stamina 100 mana 100 at (0.0,-4.9) anim ParryAttack locked", states[4]);
         Assert.DoesNotContain("Fighter", states[5]);
+
+        // A unit still held when the round starts is dropped as the builder closes, so a cancel in combat reaches nothing.
+        output = Play.Run("game", ToCombat.Replace("ui StartRound", "ui SkeletonFighter\nui CloseTutorial\nui StartRound") +
+            "key Building/Cancel\nwait 0.5\nstate\n");
+        Assert.Contains("phase combat", Play.Last(output));
+        Assert.DoesNotContain("Exception", output);
     }
 
     [Fact]

@@ -140,5 +140,10 @@ public class ToolTests
         Host.Command("mouse 3.5 0.5", System.IO.TextWriter.Null);
         held = (GameObject)B.Get(RoomBuilderPlacer.Instance, "placingTile");
         Assert.True(held.transform.position == new Vector3(3.2f, 0, 0.1f), held.transform.position.ToString());
+        // Turned, its local minimum corner still goes onto the cell corner.
+        Host.Command("key Building/Rotate", System.IO.TextWriter.Null);
+        Host.Command("mouse 3.5 0.5", System.IO.TextWriter.Null);
+        corner = held.transform.TransformPoint(new Vector3(-0.2f, 0, -0.1f));
+        Assert.Equal((3f, 0f), (Mathf.Round(corner.x * 1000) / 1000, Mathf.Round(corner.z * 1000) / 1000));
     }
 }
