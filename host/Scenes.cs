@@ -204,10 +204,11 @@ public static partial class Scenes
             "baseObj", gridLines, "baseLayermask", 1 << Content.Base);
 
         GameObject services = B.Go("BuilderServices", root);
+        // First, so that as the builder closes its mode exits while the other builder services are still reachable.
+        B.Add<BuildingStateService>(services, "sfxs", B.Arr(Sfx("rotate"), Sfx("place"), Sfx("error")));
         B.Add<RoomGraphService>(services, "roundFloorMaterial", Content.RoundFloor);
         services.AddComponent<NavMeshSurface>();
         services.AddComponent<NavMeshService>();
-        B.Add<BuildingStateService>(services, "sfxs", B.Arr(Sfx("rotate"), Sfx("place"), Sfx("error")));
         B.Go("HeroGroupAI", root).AddComponent<HeroGroupAI>();
 
         GameObject rig = B.Go("CameraRig", root);
