@@ -120,7 +120,7 @@ public abstract class Enemy : Character, IBoid {
     protected virtual void LateUpdate() {
         if (disableUpdate)
             return;
-        if (!_isStunned && !isAttacking) {
+        if (!_isStunned && !isStunned && !isAttacking) {
             // The FSM does not tick while stunned or attacking; movement is stopped instead.
             fsm?.Tick();
         } else {

@@ -18,6 +18,7 @@ public class FSMGraph_SO : ScriptableObject
 
     private Coroutine actionCoroutine;
     private List<State> _states = new List<State>();
+    private Enemy _model;
 
     public State CurrentState { get; private set; }
 
@@ -33,10 +34,13 @@ public class FSMGraph_SO : ScriptableObject
             // Every state needs its model set before Enter or Tick reads it.
             state.model = enemy;
         }
-        // With no matched states, CurrentState stays null and the tree is never initialised.
+        // With no matched states, CurrentState stays null and the tree is never initialised, so
+        // Tick does nothing.
         if (_states.Count == 0) return;
-        // Starts in IdleState; if it is not listed in States, CurrentState is null.
+        // Starts in IdleState; if it is not listed in States, CurrentState is null until the tree
+        // changes state.
         CurrentState = _states.Find(s => s is IdleState);
+        _model = enemy;
         decisionTree.Initialise(enemy);
         ClearAllActions();
         CurrentState?.Enter();
@@ -89,7 +93,7 @@ public class FSMGraph_SO : ScriptableObject
     public void ChangeState(FSMState_SO state)
     {
         // Going to the state already active does nothing, so Exit and Enter are not called again.
-        if (CurrentState.ToString().Contains(state.StateName)) return;
+        if (CurrentState != null && CurrentState.ToString().Contains(state.StateName)) return;
         CurrentState?.Exit();
         // An unmatched asset leaves CurrentState null.
         CurrentState = GetStateFromSO(state);
@@ -108,6 +112,7 @@ public class FSMGraph_SO : ScriptableObject
 
     public void Tick()
     {
+        if (_model == null) return;
         KieranCoppins.DecisionTrees.Action selectedNode = decisionTree.Run();
 
         // The Execute result starts a coroutine only when none is running, so one action runs at a
@@ -117,7 +122,7 @@ public class FSMGraph_SO : ScriptableObject
             IEnumerator actionEnumerator = selectedNode.Execute();
             if (actionEnumerator != null && actionCoroutine == null)
             {
-                actionCoroutine = CurrentState.model.StartCoroutine(TrackRoutine(actionEnumerator));
+                actionCoroutine = _model.StartCoroutine(TrackRoutine(actionEnumerator));
             }
         });
 

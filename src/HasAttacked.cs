@@ -25,10 +25,9 @@ public class HasAttacked : Function<bool>
         }
 
         // Get the current state as an AttackState
-        if (attackState == null)
+        if (attackState != fsm.CurrentState)
         {
-            // The first AttackState seen is cached and kept. If the FSM later enters a different
-            // AttackState, the check still reads the first one.
+            // The AttackState is cached again whenever the FSM has entered a different one.
             attackState = fsm.CurrentState as AttackState;
         }
         return attackState.IsWaitingToAttackAgain();

@@ -22,6 +22,7 @@ public class RoleFlockingController : MonoBehaviour
     public float meleeEncircleToAttackRadiusOffset = 0f; // added to encircleRadius
 
     Enemy _enemy;
+    float? _baseSpeed;
 
     /// <summary>
     /// Components are always added here, replacing any inspector references. Only Melee or Ranged
@@ -163,8 +164,10 @@ public class RoleFlockingController : MonoBehaviour
             float mul = Mathf.Lerp(cohesionSpeedMulRange.x, cohesionSpeedMulRange.y, norm);
 
             var st = _enemy.Stats;
-            // The resulting speed is held within 0.01..100.
-            float newSpeed = Mathf.Clamp(st.speed * mul, 0.01f, 100f);
+            // The multiplier applies to the speed first seen here, so repeated calls do not
+            // compound it; the resulting speed is held within 0.01..100.
+            _baseSpeed ??= st.speed;
+            float newSpeed = Mathf.Clamp(_baseSpeed.Value * mul, 0.01f, 100f);
             if (!Mathf.Approximately(st.speed, newSpeed))
             {
                 st.speed = newSpeed;

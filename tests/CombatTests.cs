@@ -46,11 +46,11 @@ public class CombatTests
             Assert.Contains(ai, output);
         Assert.True(Object.FindObjectsByType<CinemachineImpulseSource>(FindObjectsInactive.Include, FindObjectsSortMode.None).Single().ImpulseCount > 3);
 
-        // A parry just before the fighter's swing lands: no damage, the fighter is stunned and the answer kills it.
+        // A parry just before the fighter's swing lands: no damage, the fighter is stunned (its AI holds) and the answer kills it.
         output = Play.Run("game", ToCombat + Moves + "wait 3.1\nkey Player/Lock\nkey Player/HeavyAttack\nwait 0.2\nstate\nwait 0.6\nstate\n");
         states = output.Split("round ").Skip(1).ToArray();
         Assert.Contains("sounds parry", states[4]);
-        Assert.Contains("hero Fighter enemy hp 35 state Evade anim Hit", states[4]);
+        Assert.Contains("hero Fighter enemy hp 35 state Attack anim Hit", states[4]);
         Assert.Contains("player hp 94/100 stamina 100 mana 100 at (0.0,-4.9) anim ParryAttack locked", states[4]);
         Assert.DoesNotContain("Fighter", states[5]);
     }
@@ -140,17 +140,27 @@ public class CombatTests
     public void FsmStartsIdleAndChangesStateByContainedNameOnce()
     {
         Melee e = Enemy(new Vector3(0, 0, 5), "Idle", "Attack", "Heal");
+        HasAttacked attacked = B.Asset<HasAttacked>("Attacked");
+        attacked.Initialise(e);
         Assert.IsType<IdleState>(e.fsm.CurrentState);
         e.fsm.ChangeState(B.Asset<FSMState_SO>("A", "stateName", "Attack"));
         State attack = e.fsm.CurrentState;
         Assert.IsType<AttackState>(attack);
         e.fsm.ChangeState(B.Asset<FSMState_SO>("A", "stateName", "Attack"));
         Assert.Same(attack, e.fsm.CurrentState);
-        // HealState derives from AttackState but only its own name matches "Heal".
+        B.Set(attack, "_nextAttackTime", 10f);
+        Assert.True(attacked.Invoke());
+        // HealState derives from AttackState but only its own name matches "Heal"; it has not attacked yet.
         e.fsm.ChangeState(B.Asset<FSMState_SO>("H", "stateName", "Heal"));
         Assert.IsType<HealState>(e.fsm.CurrentState);
+        Assert.False(attacked.Invoke());
         e.fsm.ChangeState(B.Asset<FSMState_SO>("P", "stateName", "Pursue"));
         Assert.Null(e.fsm.CurrentState);
+        // With no state the tree still runs and a listed state can be entered again; with none listed Tick does nothing.
+        e.fsm.Tick();
+        e.fsm.ChangeState(B.Asset<FSMState_SO>("A", "stateName", "Attack"));
+        Assert.IsType<AttackState>(e.fsm.CurrentState);
+        Enemy(Vector3.zero).fsm.Tick();
     }
 
     [Fact]
@@ -228,6 +238,8 @@ public class CombatTests
         e.transform.position = new Vector3(0, 0, 12.8f);
         Vector3 orbit = c.meleeEncircle.GetDir(new List<IBoid>(), e);
         Assert.True(Mathf.Abs(orbit.x) > 0.99f, orbit.ToString());
+        // Cohesion 0.5 and alignment 1 scale the speed of 3 by 1.075 once, however many settings changed.
+        Assert.Equal(3.225f, e.Stats.speed, 3);
     }
 
     [Fact]
