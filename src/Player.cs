@@ -143,6 +143,13 @@ public class Player : Character
             Health.OnDeath -= GameManager.Instance.OnRoundLost;
         }
 
+        // Disabling stops a running charge or parry before it clears its own flags and effect.
+        ultimateRoutine = null;
+        isInvulnerable = false;
+        parryRoutine = null;
+        isParrying = false;
+        if (activeBerserkVFX != null) Destroy(activeBerserkVFX);
+
         transform.SetPositionAndRotation(originalPosition, originalRotation);
     }
 
@@ -412,8 +419,9 @@ public class Player : Character
         if (ultimateRoutine == null)
         {
             gameObject.GetComponent<SFXPlayer>().PlayClip(8);
-            ultimateRoutine = StartCoroutine(BerserkCharge());
+            // Set first: a charge that stops at once clears it before StartCoroutine returns.
             isInvulnerable = true;
+            ultimateRoutine = StartCoroutine(BerserkCharge());
         }
     }
 

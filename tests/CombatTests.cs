@@ -42,6 +42,10 @@ public class CombatTests
         Assert.DoesNotContain("Archer", states[8]);
         Assert.StartsWith("2 phase build", states[9]);
         Assert.DoesNotContain("hero ", states[9]);
+        // The round ended during the charge: the player is neither left invulnerable nor barred from charging again.
+        Player player = Object.FindObjectsByType<Player>(FindObjectsInactive.Include, FindObjectsSortMode.None).Single();
+        Assert.Null(B.Get(player, "ultimateRoutine"));
+        Assert.False((bool)B.Get(player, "isInvulnerable"));
         foreach (string ai in new[] { "state Measure", "state Evade", "state Attack", "anim ArcherAttack", "anim MagicianAttack" })
             Assert.Contains(ai, output);
         Assert.True(Object.FindObjectsByType<CinemachineImpulseSource>(FindObjectsInactive.Include, FindObjectsSortMode.None).Single().ImpulseCount > 3);
@@ -53,6 +57,11 @@ public class CombatTests
         Assert.Contains("hero Fighter enemy hp 35 state Attack anim Hit", states[4]);
         Assert.Contains("player hp 94/100 stamina 100 mana 100 at (0.0,-4.9) anim ParryAttack locked", states[4]);
         Assert.DoesNotContain("Fighter", states[5]);
+
+        // Berserk with a wall close ahead: the charge stops at once and the player can be hurt again.
+        output = Play.Run("game", ToCombat + "hold Player/Move 0 1\nhold Player/Sprint\nwait 5.2\nrelease Player/Sprint\nrelease Player/Move\n" +
+            "key Player/Ultimate\nwait 7\nstate\n");
+        Assert.Contains("player hp 50/100 stamina 100 mana 75 at (0.0,13.5)", Play.Last(output));
     }
 
     [Fact]
