@@ -21,6 +21,7 @@ public class Hero : MonoBehaviour, ICombatSimulable
     [SerializeField] private float manaPerAttack;
 
     private NavMeshAgent agent;
+    private Coroutine destinationCoroutine;
     private HeroFlashDamage flashDamage;
     private SimulableStats stats;
     [HideInInspector] public HeroDrops drops;
@@ -85,7 +86,10 @@ public class Hero : MonoBehaviour, ICombatSimulable
         if (agent == null || _isJumping) return;
 
         agent.stoppingDistance = 0.5f;
-        StartCoroutine(SetDestinationCoroutine(position));
+        // The earlier walk is stopped so that it cannot reissue its old destination after a jump.
+        if (destinationCoroutine != null)
+            StopCoroutine(destinationCoroutine);
+        destinationCoroutine = StartCoroutine(SetDestinationCoroutine(position));
     }
 
     private IEnumerator SetDestinationCoroutine(Vector3 position)
@@ -243,8 +247,8 @@ public class Hero : MonoBehaviour, ICombatSimulable
     }
 
     /// <summary>
-    /// Reports unfinished while jumping or while a gap lies ahead even if the agent has arrived, so
-    /// the walk loop keeps running and can trigger the jump.
+    /// Reports unfinished while jumping or while a gap with a platform beyond it lies ahead even if
+    /// the agent has arrived, so the walk loop keeps running and can trigger the jump.
     /// </summary>
     public bool IsPathFinished()
     {
@@ -257,7 +261,7 @@ public class Hero : MonoBehaviour, ICombatSimulable
         if (agent.remainingDistance > agent.stoppingDistance + 0.05f)
             return false;
 
-        if (ShouldJumpToNextPlatform())
+        if (ShouldJumpToNextPlatform() && FindNextPlatformJumpTarget() != transform.position)
             return false;
 
         return true;
@@ -437,7 +441,7 @@ public class Hero : MonoBehaviour, ICombatSimulable
         {
             // The target position is refreshed after the delay so the projectile aims where the
             // target is now.
-            if (target != null)
+            if ((target as MonoBehaviour) != null)
                 pos = target.Position;
 
             Vector3 dirToTarget = (pos - projectilePoint.position).normalized;

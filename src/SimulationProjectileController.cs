@@ -15,7 +15,8 @@ public class SimulationProjectileController : MonoBehaviour
     {
         Object targetObject = target as Object;
         Vector3 start = transform.position;
-        Vector3 end = target.Position;
+        // A target destroyed before the launch leaves the projectile where it starts.
+        Vector3 end = targetObject != null ? target.Position : start;
         float elapsed = 0f;
 
         while (elapsed < time)

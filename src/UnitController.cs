@@ -216,7 +216,7 @@ public class UnitController : SlotController, ICombatSimulable
         if (simulationProjectilePrefab != null)
         {
             // The target's position is read again because it may have moved during the delay.
-            if (target != null)
+            if ((target as MonoBehaviour) != null)
                 pos = target.Position;
 
             if (((Unit)slotData).unitClass == HeroClasses.Cleric)

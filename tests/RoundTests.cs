@@ -206,6 +206,28 @@ public class RoundTests
         Assert.All(Party(), h => Assert.Equal(22, h.GetComponent<Hero>().Stats.health));
     }
 
+    [Fact]
+    public void HeroJumpsAGapTowardItsLatestDestinationAndStopsAtALedgeWithNothingBeyond()
+    {
+        Group(0);
+        Hero hero = Party()[0].GetComponent<Hero>();
+        hero.transform.position = new Vector3(-3, 0, 0);
+        // Two floors with a gap of 3 between x 0 and 3.
+        Content.Renderer("Floor", null, new Vector3(-3, -0.05f, 0), new Vector3(6, 0.1f, 2), Content.Floor, true);
+        Content.Renderer("Floor", null, new Vector3(6, -0.05f, 0), new Vector3(6, 0.1f, 2), Content.Floor, true);
+        void Walk(Vector3 to) { hero.SetDestination(to); for (int i = 0; i < 120; i++) Engine.Frame(1f / 30f); }
+
+        // Sent on toward another point before the gap, the hero jumps it and ends at the latest point.
+        hero.SetDestination(new Vector3(7, 0, 0));
+        Engine.Frame(1f / 30f);
+        Walk(new Vector3(5, 0, 0.8f));
+        Assert.True(Vector3.Distance(hero.transform.position, new Vector3(5, 0, 0.8f)) <= 0.55f, hero.transform.position.ToString());
+        // Arrived at the far edge with no floor ahead: the walk ends.
+        Walk(new Vector3(8.9f, 0, 0.8f));
+        Assert.True(hero.IsPathFinished());
+        Assert.False(hero.GetComponent<NavMeshAgent>().enabled);
+    }
+
     static object Call(string method, params object[] args) =>
         typeof(ExploreRoomState).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(new ExploreRoomState(), args);
 
