@@ -21,21 +21,19 @@ public class Boss : Ranged {
         weaponAnimController.OnProjectileAnimation += ThrowProjectile;
         if( Health is null)
             return;
-        // The dialog is only set if the current wave has a dialog of its own.
-        Health.OnDeath += () => {
-            if(ServiceLocator.Instance.AccessService<GuildService>().CurrentWave.dialog != null)
-                GameManager.Instance.afterRoundDialog = deathDialog;
-        };
+        Health.OnDeath += SetDeathDialog;
     }
     protected override void OnDisable() {
         if (deathDialog == null || blade == null || previousWeapon == null) return;
         weaponAnimController.OnProjectileAnimation -= ThrowProjectile;
         if (Health != null)
-            Health.OnDeath -= () => {
-                if(ServiceLocator.Instance.AccessService<GuildService>().CurrentWave.dialog != null)
-                    GameManager.Instance.afterRoundDialog = deathDialog;
-            };
+            Health.OnDeath -= SetDeathDialog;
         base.OnDisable();
+    }
+    private void SetDeathDialog() {
+        // The dialog is only set if the current wave has a dialog of its own.
+        if(ServiceLocator.Instance.AccessService<GuildService>().CurrentWave.dialog != null)
+            GameManager.Instance.afterRoundDialog = deathDialog;
     }
     public override void SetupFromHeroData(HeroDataSO heroData, FSMGraph_SO fsm, EnemyParametersLocator enemyParameters) {
         base.SetupFromHeroData(heroData, fsm, enemyParameters);

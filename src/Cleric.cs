@@ -73,15 +73,15 @@ public class Cleric : Ranged {
         if (fellowEnemies == null || fellowEnemies.Count == 0) return null;
 
         Enemy chosenTarget = null;
-        // Despite the name this tracks the lowest current HP, so the ally with fewest HP is chosen
-        // regardless of its max HP.
-        float maxDamage = float.MaxValue;
+        // Tracks the most HP missing, so the ally furthest below its max HP is chosen; with nobody
+        // hurt the first living ally is.
+        float maxDamage = float.MinValue;
 
         foreach (var ally in fellowEnemies) {
             if (ally == null) continue;
-            float maxHP = ally.Health.HP;
-            if ( maxHP < maxDamage) {
-                maxDamage = maxHP;
+            float damage = ally.Health.MaxHP - ally.Health.HP;
+            if (damage > maxDamage) {
+                maxDamage = damage;
                 chosenTarget = ally;
             }
         }

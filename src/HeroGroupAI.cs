@@ -81,7 +81,7 @@ public class HeroGroupAI : MonoBehaviour
             campingChance = 0f;
             var entranceRoom = ServiceLocator.Instance.AccessService<RoomGraphService>().EntranceRoom;
             currentRoom = entranceRoom;
-            exploredRooms.Add(currentRoom);
+            if (!exploredRooms.Contains(currentRoom)) exploredRooms.Add(currentRoom);
             SetState(new DecidePathState());
             return;
         }

@@ -30,9 +30,10 @@ public class PursueState : State
         // runs.
         steering = new Pursuit(model.transform, rb);
 
-        pursueRoutine = model.StartCoroutine(Pursue());
-
+        // Reset before the routine starts, since its first step runs inside StartCoroutine.
         _smoothedFlockOffset = Vector3.zero;
+
+        pursueRoutine = model.StartCoroutine(Pursue());
     }
 
     private IEnumerator Pursue()
