@@ -42,15 +42,19 @@ public class CombatTests
         Assert.DoesNotContain("Archer", states[8]);
         Assert.StartsWith("2 phase build", states[9]);
         Assert.DoesNotContain("hero ", states[9]);
+        // The round ended during the charge: the player is neither left invulnerable nor barred from charging again.
+        Player player = Object.FindObjectsByType<Player>(FindObjectsInactive.Include, FindObjectsSortMode.None).Single();
+        Assert.Null(B.Get(player, "ultimateRoutine"));
+        Assert.False((bool)B.Get(player, "isInvulnerable"));
         foreach (string ai in new[] { "state Measure", "state Evade", "state Attack", "anim ArcherAttack", "anim MagicianAttack" })
             Assert.Contains(ai, output);
         Assert.True(Object.FindObjectsByType<CinemachineImpulseSource>(FindObjectsInactive.Include, FindObjectsSortMode.None).Single().ImpulseCount > 3);
 
-        // A parry just before the fighter's swing lands: no damage, the fighter is stunned and the answer kills it.
+        // A parry just before the fighter's swing lands: no damage, the fighter is stunned (its AI holds) and the answer kills it.
         output = Play.Run("game", ToCombat + Moves + "wait 3.1\nkey Player/Lock\nkey Player/HeavyAttack\nwait 0.2\nstate\nwait 0.6\nstate\n");
         states = output.Split("round ").Skip(1).ToArray();
         Assert.Contains("sounds parry", states[4]);
-        Assert.Contains("hero Fighter enemy hp 35 state Evade anim Hit", states[4]);
+        Assert.Contains("hero Fighter enemy hp 35 state Attack anim Hit", states[4]);
         Assert.Contains("player hp 94/100 stamina 100 mana 100 at (0.0,-4.9) anim ParryAttack locked", states[4]);
         Assert.DoesNotContain("Fighter", states[5]);
 
@@ -59,6 +63,11 @@ public class CombatTests
             "key Building/Cancel\nwait 0.5\nstate\n");
         Assert.Contains("phase combat", Play.Last(output));
         Assert.DoesNotContain("Exception", output);
+
+        // Berserk with a wall close ahead: the charge stops at once and the player can be hurt again.
+        output = Play.Run("game", ToCombat + "hold Player/Move 0 1\nhold Player/Sprint\nwait 5.2\nrelease Player/Sprint\nrelease Player/Move\n" +
+            "key Player/Ultimate\nwait 7\nstate\n");
+        Assert.Contains("player hp 50/100 stamina 100 mana 75 at (0.0,13.5)", Play.Last(output));
     }
 
     [Fact]
@@ -146,17 +155,27 @@ public class CombatTests
     public void FsmStartsIdleAndChangesStateByContainedNameOnce()
     {
         Melee e = Enemy(new Vector3(0, 0, 5), "Idle", "Attack", "Heal");
+        HasAttacked attacked = B.Asset<HasAttacked>("Attacked");
+        attacked.Initialise(e);
         Assert.IsType<IdleState>(e.fsm.CurrentState);
         e.fsm.ChangeState(B.Asset<FSMState_SO>("A", "stateName", "Attack"));
         State attack = e.fsm.CurrentState;
         Assert.IsType<AttackState>(attack);
         e.fsm.ChangeState(B.Asset<FSMState_SO>("A", "stateName", "Attack"));
         Assert.Same(attack, e.fsm.CurrentState);
-        // HealState derives from AttackState but only its own name matches "Heal".
+        B.Set(attack, "_nextAttackTime", 10f);
+        Assert.True(attacked.Invoke());
+        // HealState derives from AttackState but only its own name matches "Heal"; it has not attacked yet.
         e.fsm.ChangeState(B.Asset<FSMState_SO>("H", "stateName", "Heal"));
         Assert.IsType<HealState>(e.fsm.CurrentState);
+        Assert.False(attacked.Invoke());
         e.fsm.ChangeState(B.Asset<FSMState_SO>("P", "stateName", "Pursue"));
         Assert.Null(e.fsm.CurrentState);
+        // With no state the tree still runs and a listed state can be entered again; with none listed Tick does nothing.
+        e.fsm.Tick();
+        e.fsm.ChangeState(B.Asset<FSMState_SO>("A", "stateName", "Attack"));
+        Assert.IsType<AttackState>(e.fsm.CurrentState);
+        Enemy(Vector3.zero).fsm.Tick();
     }
 
     [Fact]
@@ -234,6 +253,8 @@ public class CombatTests
         e.transform.position = new Vector3(0, 0, 12.8f);
         Vector3 orbit = c.meleeEncircle.GetDir(new List<IBoid>(), e);
         Assert.True(Mathf.Abs(orbit.x) > 0.99f, orbit.ToString());
+        // Cohesion 0.5 and alignment 1 scale the speed of 3 by 1.075 once, however many settings changed.
+        Assert.Equal(3.225f, e.Stats.speed, 3);
     }
 
     [Fact]
