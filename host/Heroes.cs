@@ -80,7 +80,6 @@ public static partial class Content
     static HeroDataSO HeroAsset(string name, HeroClasses c, string script, int hp, float speed, int damage, int defense, int exploration,
         float range, HeroDrops drops, GameObject projectile)
     {
-        bool ranged = range > 2f;
         var stats = new SimulableStats { health = hp, maxHealth = hp, speed = speed, damage = damage, defense = defense,
             exploration = exploration, attackRange = range, detectionRange = 15f, maxMana = 100f };
         EnemyStats enemy = CombatStats(c, projectile, HealBolt);

@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.AI;
 using Xunit;
 
-// Jobs 8, 9, 11 and 13 (a round: start, exploration, end, level-up) and the rules they rest on.
+// A round (start, exploration, end, level-up) and the rules it rests on.
 // The Hall (pivot 0,-6) meets the boss room's south door and the Entrance (0,-11) the Hall's south door.
 public class RoundTests
 {
@@ -215,11 +215,11 @@ public class RoundTests
         // Two floors with a gap of 3 between x 0 and 3.
         Content.Renderer("Floor", null, new Vector3(-3, -0.05f, 0), new Vector3(6, 0.1f, 2), Content.Floor, true);
         Content.Renderer("Floor", null, new Vector3(6, -0.05f, 0), new Vector3(6, 0.1f, 2), Content.Floor, true);
-        void Walk(Vector3 to) { hero.SetDestination(to); for (int i = 0; i < 120; i++) Engine.Frame(1f / 30f); }
+        void Walk(Vector3 to) { hero.SetDestination(to); for (int i = 0; i < 120; i++) Engine.Frame(Host.FrameTime); }
 
         // Sent on toward another point before the gap, the hero jumps it and ends at the latest point.
         hero.SetDestination(new Vector3(7, 0, 0));
-        Engine.Frame(1f / 30f);
+        Engine.Frame(Host.FrameTime);
         Walk(new Vector3(5, 0, 0.8f));
         Assert.True(Vector3.Distance(hero.transform.position, new Vector3(5, 0, 0.8f)) <= 0.55f, hero.transform.position.ToString());
         // Arrived at the far edge with no floor ahead: the walk ends.
@@ -267,7 +267,7 @@ public class RoundTests
         party.currentRoom = new RoomNode(room.AddComponent<PlaceableObject>());
 
         party.SetState(new ExploreRoomState());
-        for (int i = 0; i < 60; i++) Engine.Frame(1f / 30f);
+        for (int i = 0; i < 60; i++) Engine.Frame(Host.FrameTime);
 
         // One swing in two seconds: 5 damage less no defense, not a heal.
         Assert.Equal(7, unit.Stats.health);
@@ -314,14 +314,14 @@ public class RoundTests
         // Lost on its first run, the guild comes back as a first run.
         guilds.DiscardCurrentGuild();
         RoundEnd();
-        var sizes = new List<(string, int, bool, bool)>();
+        var draws = new List<(string, int, bool, bool)>();
         for (int i = 0; i < 4; i++)
         {
-            sizes.Add(Drawn());
+            draws.Add(Drawn());
             RoundEnd();
         }
         // A guild drawn again is cleared and plays without its dialogs.
-        Assert.Equal(new[] { ("First", 1, false, true), ("First", 2, false, true), ("Second", 3, false, true), ("First", 1, true, false) }, sizes);
+        Assert.Equal(new[] { ("First", 1, false, true), ("First", 2, false, true), ("Second", 3, false, true), ("First", 1, true, false) }, draws);
         // The assets keep their waves: each guild is used as a copy.
         Assert.Equal((2, 1), (first.waves.Count, second.waves.Count));
 

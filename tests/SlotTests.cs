@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Jobs 5 and 6 (units, traps and loot in room slots) and the slot rules they rest on.
+// Units, traps and loot in room slots, and the slot rules they rest on.
 // The Hall is placed with its pivot at (0,6): slots L0 at (-1.5,4.5), L2 at (1.5,7.5), L3 2x1 over x -2..0 at z 7.5.
 public class SlotTests
 {

@@ -3,7 +3,7 @@ using TMPro;
 using UnityEngine;
 using Xunit;
 
-// Pause, credits and the room builder (jobs 14, 16, 17, 18), then the rules they rest on.
+// Pause, credits and the room builder, then the rules they rest on.
 public class ToolTests
 {
     static string After(string output, string mark) => output.Substring(output.IndexOf(mark));

@@ -305,8 +305,7 @@ namespace UnityEngine
             var all = new List<GameObject>();
             Collect(g, all);
             foreach (var x in all) x.dying = true;
-            bool messages = g.Messages;
-            if (messages)
+            if (g.Messages)
             {
                 foreach (var x in all)
                     foreach (var c in x.comps.ToArray())
