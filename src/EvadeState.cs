@@ -7,7 +7,7 @@ using UnityEngine.AI;
 public class EvadeState : State
 {
     private float evadeEndTime;
-    private float evadeDelay = 2f;
+    private float evadeDuration = 2f;
     private Vector3 lastMovementDirection;
     private NavMeshPath path;
 
@@ -15,7 +15,7 @@ public class EvadeState : State
     {
         if (model == null) return;
 
-        evadeEndTime = Time.time + evadeDelay;
+        evadeEndTime = Time.time + evadeDuration;
         lastMovementDirection = model.transform.forward;
 
         path = new NavMeshPath();

@@ -201,8 +201,8 @@ public class ExploreRoomState : ISimulationState
         else
         {
             // Determine damage for unit using GameFormulas
-            int damageType = GameFormulas.CalculateDamage(unit.Stats.damage, target.Stats.defense);
-            target.Damage(damageType);
+            int damage = GameFormulas.CalculateDamage(unit.Stats.damage, target.Stats.defense);
+            target.Damage(damage);
 
             if (target.IsDead)
             {
@@ -240,17 +240,17 @@ public class ExploreRoomState : ISimulationState
 
     // === Helper Methods ===
 
-    private ICombatSimulable FindNearestTarget(ICombatSimulable self, List<ICombatSimulable> turns)
+    private ICombatSimulable FindNearestTarget(ICombatSimulable self, List<ICombatSimulable> units)
     {
-        return turns
+        return units
             .Where(t => t != self && !t.IsDead && IsEnemy(self, t))
             .OrderBy(t => Vector3.Distance(GetPosition(self), GetPosition(t)))
             .FirstOrDefault();
     }
 
-    private ICombatSimulable FindNearestAlly(ICombatSimulable self, List<ICombatSimulable> turns)
+    private ICombatSimulable FindNearestAlly(ICombatSimulable self, List<ICombatSimulable> units)
     {
-        return turns
+        return units
             .Where(t => t != self && !t.IsDead && !IsEnemy(self, t) && t.Stats.health < t.Stats.maxHealth)
             .OrderBy(t => Vector3.Distance(GetPosition(self), GetPosition(t)))
             .FirstOrDefault();

@@ -70,8 +70,7 @@ public class FSMGraph_SO : ScriptableObject
         {
             // Each State subclass needs a public parameterless constructor, or CreateInstance
             // throws.
-            object obj = Activator.CreateInstance(type);
-            State instance = obj as State;
+            State instance = Activator.CreateInstance(type) as State;
             // Matching uses Contains, so a short StateName can match several types.
             if (instance != null && States.Any(s => instance.ToString().Contains(s.StateName)))
             {
@@ -84,8 +83,7 @@ public class FSMGraph_SO : ScriptableObject
 
     public void ClearAllActions()
     {
-        RootNode root = decisionTree.Root;
-        decisionTree.Traverse(root, node => {
+        decisionTree.Traverse(decisionTree.Root, node => {
             node.Clear();
         });
     }

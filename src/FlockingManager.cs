@@ -11,7 +11,7 @@ public class FlockingManager : MonoBehaviour
     [Min(0.1f)] public float neighborRadius = 10f;
 
     [Tooltip("Layers to include as boids")]
-    public LayerMask boidLayerMask = default;
+    public LayerMask boidLayerMask;
 
     [Tooltip("How far ahead (world units) to project the flocking waypoint")]
     public float flockDistance = 2f;
@@ -69,8 +69,7 @@ public class FlockingManager : MonoBehaviour
             {
                 if (behavior == null || !behavior.IsActive) continue;
 
-                Vector3 b_dir = behavior.GetDir(_neighbors, selfBoid);
-                avgDirection += b_dir;
+                avgDirection += behavior.GetDir(_neighbors, selfBoid);
             }
         }
         

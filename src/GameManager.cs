@@ -111,14 +111,14 @@ public class GameManager : MonoBehaviour
             yield return null;
         }
 
-        Scene builderScene = SceneManager.GetSceneByName(builder);
-        if (builderScene.IsValid())
-            builderObject = builderScene.GetRootGameObjects()[0];
+        Scene loadedBuilderScene = SceneManager.GetSceneByName(builder);
+        if (loadedBuilderScene.IsValid())
+            builderObject = loadedBuilderScene.GetRootGameObjects()[0];
 
-        Scene bossScene = SceneManager.GetSceneByName(boss);
-        if (bossScene.IsValid())
+        Scene loadedBossScene = SceneManager.GetSceneByName(boss);
+        if (loadedBossScene.IsValid())
         {
-            bossObject = bossScene.GetRootGameObjects()[0];
+            bossObject = loadedBossScene.GetRootGameObjects()[0];
             bossObject.SetActive(false);
         }
 
@@ -150,7 +150,7 @@ public class GameManager : MonoBehaviour
         ResourcesService resourcesService = ServiceLocator.Instance.AccessService<ResourcesService>();
         resourcesService.RestartGainedOnRound();
 
-        buildingUIService.ChangePage((string)null);
+        buildingUIService.ChangePage(null);
 
         StartCoroutine(CrossfadeMusic(simulationMusic, 1f));
         

@@ -8,7 +8,7 @@ using UnityEngine;
 public class HasBeenQuiet : Function<bool>
 {
     [SerializeField] float roamDelay;
-    float timer;
+    float countStartTime;
 
     public override void Initialise<T>(T metaData)
     {
@@ -18,11 +18,11 @@ public class HasBeenQuiet : Function<bool>
     public override bool Invoke()
     {
         // Zero means that no count is running, so the next poll starts one.
-        if (timer == 0) timer = Time.time;
-        if (Mathf.Abs(Time.time - timer) > roamDelay)
+        if (countStartTime == 0) countStartTime = Time.time;
+        if (Mathf.Abs(Time.time - countStartTime) > roamDelay)
         {
             // Resetting to zero makes the next poll begin a new wait of roamDelay.
-            timer = 0;
+            countStartTime = 0;
             return true;
         }
 

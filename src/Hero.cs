@@ -66,16 +66,16 @@ public class Hero : MonoBehaviour, ICombatSimulable
     {
         // Stats grow 5% per round past the first: round 1 gives 1.0, round 5 gives 1.2, so a base
         // health of 100 becomes 120.
-        float num = 1 + 0.05f * (GameManager.Instance.CurrentRound - 1);
+        float statMultiplier = 1 + 0.05f * (GameManager.Instance.CurrentRound - 1);
 
         // SimulableStats is copied by assignment here; the CeilToInt rounding means any nonzero
         // stat grows by at least one once the round is above 1.
         stats = data.heroStats;
-        stats.health = Mathf.CeilToInt(stats.health * num);
-        stats.maxHealth = Mathf.CeilToInt(stats.maxHealth * num);
-        stats.speed = Mathf.CeilToInt(stats.speed * num);
-        stats.damage = Mathf.CeilToInt(stats.damage * num);
-        stats.defense = Mathf.CeilToInt(stats.defense * num);
+        stats.health = Mathf.CeilToInt(stats.health * statMultiplier);
+        stats.maxHealth = Mathf.CeilToInt(stats.maxHealth * statMultiplier);
+        stats.speed = Mathf.CeilToInt(stats.speed * statMultiplier);
+        stats.damage = Mathf.CeilToInt(stats.damage * statMultiplier);
+        stats.defense = Mathf.CeilToInt(stats.defense * statMultiplier);
         drops = data.heroDrops;
     }
 
@@ -98,8 +98,7 @@ public class Hero : MonoBehaviour, ICombatSimulable
         dir.y = 0f;
         if (dir != Vector3.zero)
         {
-            Quaternion look = Quaternion.LookRotation(dir);
-            transform.rotation = look;
+            transform.rotation = Quaternion.LookRotation(dir);
         }
 
         agent.enabled = true;
@@ -179,8 +178,7 @@ public class Hero : MonoBehaviour, ICombatSimulable
             dirToTarget.y = 0f;
             if (dirToTarget.sqrMagnitude > 0.001f)
             {
-                Quaternion lookRot = Quaternion.LookRotation(dirToTarget);
-                transform.rotation = lookRot;
+                transform.rotation = Quaternion.LookRotation(dirToTarget);
             }
 
             transform.position = Vector3.Lerp(start, jumpTarget, t) + Vector3.up * height;
@@ -393,8 +391,7 @@ public class Hero : MonoBehaviour, ICombatSimulable
         dir.y = 0f;
         if (dir != Vector3.zero)
         {
-            Quaternion lookRot = Quaternion.LookRotation(dir);
-            transform.rotation = lookRot;
+            transform.rotation = Quaternion.LookRotation(dir);
         }
         float delay = 0f;
         bool needsProjectile = false;

@@ -92,19 +92,19 @@ public class HeroGenerator : MonoBehaviour
         materialInstances["body"].SetColor("_Color2", bodyParts.hairColors[Random.Range(0, bodyParts.hairColors.Count)]);
         materialInstances["objects"].SetColor("_Color1", clothesColor);
 
-        foreach (var container in partsContainers)
+        foreach (var parts in partsContainers)
         {
-            int childCount = container.container.childCount;
+            int childCount = parts.container.childCount;
             if (childCount == 0) continue;
 
             // With canBeNone the extra index equals childCount, which matches no child, so every
             // part in that slot is hidden.
-            int num = container.canBeNone ? childCount + 1 : childCount;
-            int randomIndex = Random.Range(0, num);
+            int optionCount = parts.canBeNone ? childCount + 1 : childCount;
+            int randomIndex = Random.Range(0, optionCount);
 
             for (int i = 0; i < childCount; i++)
             {
-                container.container.GetChild(i).gameObject.SetActive(i == randomIndex);
+                parts.container.GetChild(i).gameObject.SetActive(i == randomIndex);
             }
         }
 

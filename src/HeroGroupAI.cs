@@ -12,7 +12,7 @@ public class HeroGroupAI : MonoBehaviour
     [HideInInspector] public RoomNode currentRoom;
     private ISimulationState currentState;
 
-    private bool isCaravan = false;
+    private bool isCaravan;
 
     public float campingChance;
     public float campingIncrement = 5f;
@@ -79,8 +79,7 @@ public class HeroGroupAI : MonoBehaviour
         {
             ServiceLocator.Instance.AccessService<BuildingUIService>().ChangePage("simulation_mode");
             campingChance = 0f;
-            var entranceRoom = ServiceLocator.Instance.AccessService<RoomGraphService>().EntranceRoom;
-            currentRoom = entranceRoom;
+            currentRoom = ServiceLocator.Instance.AccessService<RoomGraphService>().EntranceRoom;
             if (!exploredRooms.Contains(currentRoom)) exploredRooms.Add(currentRoom);
             SetState(new DecidePathState());
             return;

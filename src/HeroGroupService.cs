@@ -45,8 +45,7 @@ public class HeroGroupService : BaseService
 
         for (int i = 0; i < wave.heroes.Count; i++)
         {
-            HeroDataSO prefab = wave.heroes[i];
-            currentGroup.Add(prefab);
+            currentGroup.Add(wave.heroes[i]);
         }
 
         // Only currentGroup is filled here; instances come from SpawnGroup.
@@ -102,7 +101,7 @@ public class HeroGroupService : BaseService
     {
         // Both lists are removed at the same index to keep data and instance aligned.
         currentGroup.RemoveAt(index);
-        Destroy(currentGroupInstances[index].gameObject);
+        Destroy(currentGroupInstances[index]);
         currentGroupInstances.RemoveAt(index);
 
         // Losing the last hero in combat ends the round.

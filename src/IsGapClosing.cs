@@ -19,7 +19,7 @@ public class IsGapClosing : Function<bool>
     public override bool Invoke()
     {
         // The 0.1 margin means a distance exactly at attackRadius already counts as out of range.
-        if (Vector3.Distance(enemy.Player.transform.position, enemy.transform.position) >= this.enemy.Stats.attackRadius - 0.1f) // WARNING with the 0.1, it's a temporal hardcored solution for a bug
+        if (Vector3.Distance(enemy.Player.transform.position, enemy.transform.position) >= enemy.Stats.attackRadius - 0.1f) // WARNING with the 0.1, it's a temporal hardcored solution for a bug
         {
             return false;
         }
