@@ -49,7 +49,7 @@ public class Archer : Ranged
         Vector3 origin = projectilePoint.position;
         GameObject prefab = Stats.projectilePrefab;
 
-        var projGO = Object.Instantiate<GameObject>(prefab, origin, Quaternion.identity, null);
+        var projGO = Instantiate(prefab, origin, Quaternion.identity, null);
 
         var projectile = projGO.GetComponent<Projectile>();
         if (projectile != null)

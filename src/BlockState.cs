@@ -26,8 +26,7 @@ public class BlockState : State
     }
     public bool IsBlocking()
     {
-        if(UnityEngine.Time.time < blockTime) return true;
-        return false;
+        return UnityEngine.Time.time < blockTime;
     }
     public override void Exit()
     {

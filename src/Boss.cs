@@ -71,10 +71,10 @@ public class Boss : Ranged {
         StartCoroutine(SpinThenTrigger());
     }
     private IEnumerator SpinThenTrigger() {
-        float distance = Vector3.Distance(this.transform.position, Player.transform.position);
+        float distance = Vector3.Distance(transform.position, Player.transform.position);
         // Spin total grows with range: 360 degrees per 2 units, so at 6 units the blade turns 1080
         // degrees.
-        yield return StartCoroutine(blade.SwingAndSpin(distance, 3f, Vector3.up, 360f * (distance / 2), this.transform.forward));
+        yield return StartCoroutine(blade.SwingAndSpin(distance, 3f, Vector3.up, 360f * (distance / 2), transform.forward));
         PlayAnimation(AnimationIndex.MagicianAttack);
         playingAnim = false;
     }

@@ -160,8 +160,8 @@ public class BuildingUIService : BaseService
     {
         Button button = Instantiate(shopButtonPrefab, shopContainer);
         button.gameObject.name = entryName;
-        TMP_Text text = button.GetComponentInChildren<TMP_Text>();
-        if (text != null) text.text = label;
+        TMP_Text labelText = button.GetComponentInChildren<TMP_Text>();
+        if (labelText != null) labelText.text = label;
         Image image = button.GetComponent<Image>();
         if (image != null && icon != null) image.sprite = icon;
         button.onClick.AddListener(() => onClick());

@@ -133,9 +133,9 @@ public class CameraMovement : MonoBehaviour
         // faces.
         Vector3 direction = Quaternion.Euler(0, transform.eulerAngles.y, 0) * new Vector3(keyboardInput.x, 0, keyboardInput.y);
         float sens = SettingsManager.Instance ? SettingsManager.Instance.GetTempBuildingSensitivity() : 1f;
-        Vector3 targetPosition = direction * (moveSpeed * sens) * Time.deltaTime;
+        Vector3 offset = direction * (moveSpeed * sens) * Time.deltaTime;
 
-        Vector3 newPosition = transform.position + targetPosition;
+        Vector3 newPosition = transform.position + offset;
         newPosition.x = Mathf.Clamp(newPosition.x, minX, maxX);
         newPosition.z = Mathf.Clamp(newPosition.z, minZ, maxZ);
         transform.position = newPosition;
@@ -223,23 +223,22 @@ public class CameraMovement : MonoBehaviour
     #region Rotation
     private void HandleCameraRotation()
     {
-        // Rotation by mouse uses the MiddleClick action, despite the variable's name.
-        bool rotateByRMB = inputs != null && inputs.Building.MiddleClick.IsPressed();
+        bool rotateByMiddleClick = inputs != null && inputs.Building.MiddleClick.IsPressed();
 
         if (!IsMouseInsideScreen() || EventSystem.current.IsPointerOverGameObject() || cam == null)
             return;
 
-        if (!rotateByRMB)
+        if (!rotateByMiddleClick)
         {
             // Model 1: QE
             float rotateInput = inputs.Building.RotateCamera.ReadValue<float>();
             if (rotateInput == 0f) return;
 
-            float newY = transform.eulerAngles.y;
+            float currentYaw = transform.eulerAngles.y;
             float sens = SettingsManager.Instance ? SettingsManager.Instance.GetTempBuildingSensitivity() : 1f;
-            float rotationAmount = newY + rotateInput * rotationSpeed * Time.deltaTime * sens;
+            float newYaw = currentYaw + rotateInput * rotationSpeed * Time.deltaTime * sens;
             // Pitch is kept and roll is set to zero, so only yaw changes.
-            transform.eulerAngles = new Vector3(transform.eulerAngles.x, rotationAmount, 0f);
+            transform.eulerAngles = new Vector3(transform.eulerAngles.x, newYaw, 0f);
         }
         else
         {
@@ -247,10 +246,10 @@ public class CameraMovement : MonoBehaviour
             Vector2 mouseDelta = inputs != null ? inputs.Building.MouseDelta.ReadValue<Vector2>() : Vector2.zero;
             if (mouseDelta == Vector2.zero) return;
 
-            float newY = transform.eulerAngles.y;
+            float currentYaw = transform.eulerAngles.y;
             float sens = SettingsManager.Instance ? SettingsManager.Instance.GetTempBuildingSensitivity() : 1f;
-            float rotationAmount = newY + mouseDelta.x * rotationSpeed * Time.deltaTime * sens;
-            transform.eulerAngles = new Vector3(transform.eulerAngles.x, rotationAmount, 0f);
+            float newYaw = currentYaw + mouseDelta.x * rotationSpeed * Time.deltaTime * sens;
+            transform.eulerAngles = new Vector3(transform.eulerAngles.x, newYaw, 0f);
         }
     }
     #endregion

@@ -43,12 +43,12 @@ public abstract class Character : MonoBehaviour
             Health.Heal(Mathf.Abs(damage));
     }
 
-    public virtual IEnumerator Stun(Func<bool> action)
+    public virtual IEnumerator Stun(Func<bool> endCondition)
     {
         isStunned = true;
         OnGotParried();
         // Stays stunned until the given condition first returns true, checked once per frame.
-        yield return new WaitUntil(action);
+        yield return new WaitUntil(endCondition);
         isStunned = false;
     }
 }

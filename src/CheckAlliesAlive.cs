@@ -68,9 +68,9 @@ public class CheckAlliesAlive : Decision
 	{
 		return new List<DecisionTreeEditorNodeBase>()
 		{
-			(DecisionTreeEditorNodeBase)TrueNode,
-			(DecisionTreeEditorNodeBase)FalseNode,
-			(DecisionTreeEditorNodeBase)Condition,
+			TrueNode,
+			FalseNode,
+			Condition,
 		};
 	}
 }

@@ -18,9 +18,9 @@ public class ComponentActions : MonoBehaviour
 
     private void OnMouseEnter()
     {
-        var bMode = ServiceLocator.Instance.AccessService<BuildingStateService>();
+        var buildingStateService = ServiceLocator.Instance.AccessService<BuildingStateService>();
         // The hover highlight only shows in select mode.
-        if (bMode.currentMode is not SelectMode)
+        if (buildingStateService.currentMode is not SelectMode)
             return;
 
         transparentController.SetTransparent(new Color(1, 1, 1, 0.75f));
@@ -30,8 +30,8 @@ public class ComponentActions : MonoBehaviour
 
     private void OnMouseUp()
     {
-        var bMode = ServiceLocator.Instance.AccessService<BuildingStateService>();
-        if (bMode.currentMode is not SelectMode)
+        var buildingStateService = ServiceLocator.Instance.AccessService<BuildingStateService>();
+        if (buildingStateService.currentMode is not SelectMode)
             return;
 
         // A click that ended a camera drag does not pick up the piece.
@@ -41,8 +41,6 @@ public class ComponentActions : MonoBehaviour
         // The position is stored so ReturnToOriginalPos can undo a cancelled move.
         originalPos = transform.position;
 
-        BuildingStateService buildingStateService = ServiceLocator.Instance
-            .AccessService<BuildingStateService>();
         PlaceSlotsMode placeSlotsMode = new PlaceSlotsMode();
         StartCoroutine(ChangeMode(buildingStateService, placeSlotsMode, () =>
         {

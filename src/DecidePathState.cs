@@ -48,11 +48,10 @@ public class DecidePathState : ISimulationState
         targetDoor = GetEntryDoor(heroGroup.currentRoom, targetRoom);
     }
 
-    private Transform GetEntryDoor(RoomNode previousRoom, RoomNode currentRoom)
+    private Transform GetEntryDoor(RoomNode previousRoom, RoomNode nextRoom)
     {
         // The door of the target room nearest the previous room's center is taken as the entry.
-        var targetDoor = currentRoom.PlaceableObject.DoorObjects.OrderBy(d => Vector3.Distance(d.position, previousRoom.PlaceableObject.transform.position)).FirstOrDefault();
-        return targetDoor;
+        return nextRoom.PlaceableObject.DoorObjects.OrderBy(d => Vector3.Distance(d.position, previousRoom.PlaceableObject.transform.position)).FirstOrDefault();
     }
 
     private void HandleExplorationWithoutBoss(List<RoomNode> connectedRooms, HeroGroupAI heroGroup)
@@ -62,12 +61,12 @@ public class DecidePathState : ISimulationState
         {
             // With every neighbour explored, go toward the neighbour that still leads to the
             // fewest unexplored rooms but at least one.
-            var fullyExplored = connectedRooms.Where(r => r.ConnectedRooms.Count(c => !heroGroup.exploredRooms.Contains(c)) > 0)
+            var roomLeadingToUnexplored = connectedRooms.Where(r => r.ConnectedRooms.Count(c => !heroGroup.exploredRooms.Contains(c)) > 0)
                 .OrderBy(r => r.ConnectedRooms.Count(c => !heroGroup.exploredRooms.Contains(c)))
                 .FirstOrDefault();
-            if (fullyExplored != null)
+            if (roomLeadingToUnexplored != null)
             {
-                targetRoom = fullyExplored;
+                targetRoom = roomLeadingToUnexplored;
                 return;
             }
             // Without such a neighbour, a random connected room is chosen; an empty list would

@@ -24,9 +24,9 @@ public class DinamicDistanceRoulette : Decision
     public override void Initialise<T>(T metaData)
     {
         base.Initialise(metaData);
-        this.enemy = metaData as Enemy;
+        enemy = metaData as Enemy;
         // Distances at or beyond 10 units give the maximum dynamic weight.
-        this.maxDistance = 10f;
+        maxDistance = 10f;
     }
 
     /// <summary>
@@ -60,9 +60,8 @@ public class DinamicDistanceRoulette : Decision
         float t = Mathf.Clamp01(Vector3.Distance(enemy.transform.position, enemy.Player.transform.position) / (maxDistance));
 
         // Interpolamos entre 10 y 100
-        int weight = Mathf.RoundToInt(Mathf.Lerp(10f, 100f, t));
         // Result is always 10..100; e.g. t 0.25 gives Lerp 32.5, rounded to 32.
-        return weight;
+        return Mathf.RoundToInt(Mathf.Lerp(10f, 100f, t));
     }
 
     public override DecisionTreeEditorNodeBase Clone()
@@ -80,8 +79,8 @@ public class DinamicDistanceRoulette : Decision
     {
         return new List<DecisionTreeEditorNodeBase>
         {
-            (DecisionTreeEditorNodeBase) TrueNode,
-            (DecisionTreeEditorNodeBase) FalseNode
+            TrueNode,
+            FalseNode
         };
     }
 

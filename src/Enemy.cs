@@ -48,7 +48,7 @@ public abstract class Enemy : Character, IBoid {
     protected bool playingAnim;
     private Coroutine delayedHealthCoroutine;
     private float delaySpeed = 0.25f;
-    private bool _isStunned;
+    private bool _isKnockedBack;
     private bool _isSettedUp;
     public abstract void Attack(int attackNumber);
     public Character Player { get; set; }
@@ -74,8 +74,8 @@ public abstract class Enemy : Character, IBoid {
             return;
         }
 
-        var enemy = GetComponent<Hero>();
-        if (enemy == null) {
+        var hero = GetComponent<Hero>();
+        if (hero == null) {
             Debug.LogWarning($"Enemy OnEnable: no Hero component found on {name}");
             return;
         }
@@ -88,16 +88,16 @@ public abstract class Enemy : Character, IBoid {
         if (healthBar != null)
             healthBar.SetActive(true);
         // A max health of 0 means unset stats, so 100/100 is used.
-        if(enemy.Stats.maxHealth == 0)
+        if(hero.Stats.maxHealth == 0)
             Initialize(100, 100);
         else
-            Initialize(enemy.Stats.maxHealth, enemy.Stats.health);
+            Initialize(hero.Stats.maxHealth, hero.Stats.health);
         InitializeHealthBars();
-        _currentMana = enemy.Stats.mana;
-        _maxMana = enemy.Stats.maxMana;
+        _currentMana = hero.Stats.mana;
+        _maxMana = hero.Stats.maxMana;
         UpdateManaBar();
 
-        drops = enemy.drops;
+        drops = hero.drops;
         if (fsm != null) {
             // The FSM asset is cloned so each enemy keeps its own state instead of sharing the
             // asset.
@@ -120,7 +120,7 @@ public abstract class Enemy : Character, IBoid {
     protected virtual void LateUpdate() {
         if (disableUpdate)
             return;
-        if (!_isStunned && !isStunned && !isAttacking) {
+        if (!_isKnockedBack && !isStunned && !isAttacking) {
             // The FSM does not tick while stunned or attacking; movement is stopped instead.
             fsm?.Tick();
         } else {
@@ -165,9 +165,9 @@ public abstract class Enemy : Character, IBoid {
     public void StopEvading() {
         SetAnimatorInt(AnimationIndex.EvadeInt, -1);
     }
-    public void MoveTo(Vector3 position) {
+    public void MoveTo(Vector3 offset) {
         if (agent != null && agent.isActiveAndEnabled && agent.isOnNavMesh)
-            agent.SetDestination(transform.position + position);
+            agent.SetDestination(transform.position + offset);
         SetAnimatorBool(AnimationIndex.Walk, true);
     }
     public void StopMovement() {
@@ -202,9 +202,8 @@ public abstract class Enemy : Character, IBoid {
         // Player.
         Collider[] playersInRange = new Collider[2];
         Physics.OverlapSphereNonAlloc(transform.position, 50f, playersInRange, LayerMask.GetMask("Player"));
-        Character player = null;
         foreach (var hit in playersInRange) {
-            if (hit != null && hit.TryGetComponent(out player)) {
+            if (hit != null && hit.TryGetComponent(out Character player)) {
                 Player = player;
                 return;
             }
@@ -218,8 +217,7 @@ public abstract class Enemy : Character, IBoid {
         if (targetDir.sqrMagnitude <= 0f)
             return;
 
-        Quaternion targetRot = Quaternion.LookRotation(targetDir);
-        transform.rotation = targetRot;
+        transform.rotation = Quaternion.LookRotation(targetDir);
     }
     protected void UpdateManaBar() {
         if (manaBar == null || _maxMana <= 0f)
@@ -230,21 +228,21 @@ public abstract class Enemy : Character, IBoid {
     protected void PlayAnimation(AnimationIndex index) {
         if (AnimationParamNames == null || (int)index >= AnimationParamNames.Count)
             return;
-        string next = AnimationParamNames[(int)index];
-        animator?.SetTrigger(next);
+        string paramName = AnimationParamNames[(int)index];
+        animator?.SetTrigger(paramName);
     }
 
     protected void SetAnimatorBool(AnimationIndex index, bool value) {
         if (AnimationParamNames == null || (int)index >= AnimationParamNames.Count)
             return;
-        string next = AnimationParamNames[(int)index];
-        animator?.SetBool(next, value);
+        string paramName = AnimationParamNames[(int)index];
+        animator?.SetBool(paramName, value);
     }
     protected void SetAnimatorInt(AnimationIndex index, int value) {
         if (AnimationParamNames == null || (int)index >= AnimationParamNames.Count)
             return;
-        string next = AnimationParamNames[(int)index];
-        animator?.SetInteger(next, value);
+        string paramName = AnimationParamNames[(int)index];
+        animator?.SetInteger(paramName, value);
     }
     protected void PlaySkill() {
         _currentMana = 0f;
@@ -259,8 +257,7 @@ public abstract class Enemy : Character, IBoid {
         // Push strength is twice the distance from the player, so farther hits push harder.
         Vector3 direction = (transform.position - Player.transform.position) * 2;
         direction.y = 0f;
-        Vector3 finalDirection = direction;
-        StartCoroutine(KnockbackCoroutine(finalDirection));
+        StartCoroutine(KnockbackCoroutine(direction));
     }
 
     private void InitializeHealthBars() {
@@ -271,7 +268,7 @@ public abstract class Enemy : Character, IBoid {
         healthBarDelayed.value = (float)Health.HP / Health.MaxHP;
     }
     private IEnumerator KnockbackCoroutine(Vector3 force) {
-        _isStunned = true;
+        _isKnockedBack = true;
 
         if (agent != null)
             agent.enabled = false;
@@ -286,7 +283,7 @@ public abstract class Enemy : Character, IBoid {
         if (agent != null)
             agent.enabled = true;
 
-        _isStunned = false;
+        _isKnockedBack = false;
     }
 
     private void OnHealthChanged(int before, int after) {
