@@ -68,8 +68,8 @@ public class IsPlayerInRange : Decision
 	{
 		return new List<DecisionTreeEditorNodeBase>()
 		{
-			(DecisionTreeEditorNodeBase)TrueNode,
-			(DecisionTreeEditorNodeBase)FalseNode,
+			TrueNode,
+			FalseNode,
 		};
 	}
 }

@@ -12,7 +12,7 @@ public class LineOfSight
 
     public static bool CheckAngle(Transform self, Transform target, float angle)
     {
-        return CheckAngle(self, target, self.transform.forward, angle);
+        return CheckAngle(self, target, self.forward, angle);
     }
 
     public static bool CheckAngle(Transform self, Transform target, Vector3 front, float angle)

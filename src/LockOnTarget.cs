@@ -51,7 +51,7 @@ public class LockOnTarget
     private static Enemy FindNearest(Vector3 origin, Vector3 forward, float range, float angle)
     {
         Enemy nearest = null;
-        float nearestDistance = float.MaxValue;
+        float nearestSqrDistance = float.MaxValue;
         forward.y = 0f;
 
         foreach (var hit in Physics.OverlapSphere(origin, range, LayerMask.GetMask("Hero")))
@@ -63,9 +63,9 @@ public class LockOnTarget
             // Only enemies within half the cone angle either side of forward count.
             if (dir.sqrMagnitude > 0.0001f && Vector3.Angle(forward, dir) > angle * 0.5f) continue;
 
-            if (dir.sqrMagnitude < nearestDistance)
+            if (dir.sqrMagnitude < nearestSqrDistance)
             {
-                nearestDistance = dir.sqrMagnitude;
+                nearestSqrDistance = dir.sqrMagnitude;
                 nearest = enemy;
             }
         }

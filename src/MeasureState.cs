@@ -11,7 +11,6 @@ public class MeasureState : State
     private const float OrbitRadius = 15f;
     private const float WaitDuration = 2f;
 
-    private Enemy _enemy;
     private Transform _player;
     private NavMeshAgent _agent;
 
@@ -26,9 +25,8 @@ public class MeasureState : State
 
     public override void Enter()
     {
-        _enemy = model;
-        _player = _enemy.Player.transform;
-        _agent = _enemy.agent;
+        _player = model.Player.transform;
+        _agent = model.agent;
 
         float delay = model.Stats.attackDelay;
         _startTime = Time.time;
@@ -41,7 +39,7 @@ public class MeasureState : State
         // Evade steering is built against the player's Rigidbody, which the player must have.
         _evadeSteer = new Evade(
             model.transform,
-            _enemy.Player.GetComponent<Rigidbody>(),
+            model.Player.GetComponent<Rigidbody>(),
             timePrediction: 0.5f,
             errorRange: 0.1f);
 

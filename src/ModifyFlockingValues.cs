@@ -59,7 +59,7 @@ public class ModifyFlockingValues : Action
         {
             nodeView.Error = "";
 
-            return $"Will change the flocking values.";
+            return "Will change the flocking values.";
         }
         catch (System.Exception e)
         {

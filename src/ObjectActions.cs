@@ -274,8 +274,7 @@ public class PlaceableObject : MonoBehaviour
         Vector3 directionNormalized = direction / length;
 
         // Get an arbitrary perpendicular vector
-        Vector3 up = Vector3.up;
-        Vector3 width = Vector3.Cross(directionNormalized, up).normalized;
+        Vector3 width = Vector3.Cross(directionNormalized, Vector3.up).normalized;
         if (width == Vector3.zero) // Handle the edge case where direction is parallel to 'up'
         {
             // If up was parallel, use the forward vector instead
@@ -341,8 +340,8 @@ public class PlaceableObject : MonoBehaviour
     {
         Placed = true;
         hasBeenPlaced = true;
-        lastPlacedPosition = this.transform.position;
-        lastPlacedRotation = this.transform.rotation;
+        lastPlacedPosition = transform.position;
+        lastPlacedRotation = transform.rotation;
         StartCoroutine(BuildAnimation());
     }
 
@@ -353,14 +352,14 @@ public class PlaceableObject : MonoBehaviour
         yield return new WaitForEndOfFrame();
 
         // Get the height of the building and determine start/end positions for the animation
-        BoxCollider box = this.GetComponent<BoxCollider>();
-        Vector3 startPos = this.transform.position;
-        float heightRise = box.size.y * this.transform.localScale.y;
+        BoxCollider box = GetComponent<BoxCollider>();
+        Vector3 startPos = transform.position;
+        float heightRise = box.size.y * transform.localScale.y;
         // The room starts five times its scaled collider height below its place and rises back up;
         // e.g. height 2 at scale 1 starts 10 units down.
-        this.transform.position = startPos - new Vector3(0, heightRise * 5, 0);
+        transform.position = startPos - new Vector3(0, heightRise * 5, 0);
 
-        // DoTween call to animate the building up
+        // DOTween call to animate the building up
         transform.DOMoveY(startPos.y, .45f).SetEase(Ease.InOutCubic).OnComplete(() =>
         {
             isAnimating = false; // End the animation
@@ -385,12 +384,12 @@ public class PlaceableObject : MonoBehaviour
         yield return new WaitForEndOfFrame();
 
         // Get the height of the building and determine start/end positions for the animation
-        BoxCollider box = this.GetComponent<BoxCollider>();
-        Vector3 startPos = this.transform.position;
-        float heightRise = box.size.y * this.transform.localScale.y;
+        BoxCollider box = GetComponent<BoxCollider>();
+        Vector3 startPos = transform.position;
+        float heightRise = box.size.y * transform.localScale.y;
         Vector3 endPos = startPos - new Vector3(0, heightRise * 5, 0);
 
-        // DoTween call to animate the building down
+        // DOTween call to animate the building down
         transform.DOMoveY(endPos.y, 0.45f).SetEase(Ease.InOutCubic).OnComplete(() =>
         {
             isAnimating = false; // End the animation
@@ -427,14 +426,14 @@ public class PlaceableObject : MonoBehaviour
         // A room that was never placed has no pose to return to and is simply removed.
         if (!hasBeenPlaced)
         {
-            Destroy(this.gameObject);
+            Destroy(gameObject);
         }
         else
         {
             // Placed is set back to true so Update stops dragging the restored room.
             Placed = true;
-            this.transform.position = lastPlacedPosition;
-            this.transform.rotation = lastPlacedRotation;
+            transform.position = lastPlacedPosition;
+            transform.rotation = lastPlacedRotation;
 
             foreach (var line in glowingLines)
             {

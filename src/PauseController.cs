@@ -151,15 +151,15 @@ public class PauseController : MonoBehaviour
         StartCoroutine(CanvasGroupTransition(currentPage, selectedPage));
     }
 
-    private IEnumerator CanvasGroupTransition(UIPage currentPage, UIPage selectedPage)
+    private IEnumerator CanvasGroupTransition(UIPage previousPage, UIPage selectedPage)
     {
         CanvasGroup currentCanvasGroup = null;
         CanvasGroup selectedCanvasGroup = selectedPage.page.GetComponent<CanvasGroup>();
         selectedCanvasGroup.alpha = 0;
         selectedCanvasGroup.interactable = false;
-        if (currentPage != null)
+        if (previousPage != null)
         {
-            currentCanvasGroup = currentPage.page.GetComponent<CanvasGroup>();
+            currentCanvasGroup = previousPage.page.GetComponent<CanvasGroup>();
             currentCanvasGroup.interactable = false; 
         }
 
@@ -173,7 +173,7 @@ public class PauseController : MonoBehaviour
             // t is read before elapsedTime is increased, so the loop never reaches 1; the lines
             // after it snap the final values.
             float t = elapsedTime / duration;
-            if (currentPage != null)
+            if (previousPage != null)
             {
                 currentCanvasGroup.alpha = Mathf.Lerp(1f, 0f, t);
             }
@@ -182,7 +182,7 @@ public class PauseController : MonoBehaviour
             yield return null;
         }
 
-        if (currentPage != null)
+        if (previousPage != null)
         {
             currentCanvasGroup.alpha = 0f;
         }
@@ -190,9 +190,9 @@ public class PauseController : MonoBehaviour
         selectedCanvasGroup.alpha = 1f;
         selectedCanvasGroup.interactable = true;
 
-        currentPage?.page.SetActive(false);
+        previousPage?.page.SetActive(false);
         // The field only changes once the crossfade is done, so a ChangePage call made during it
         // still compares against the old page.
-        this.currentPage = selectedPage;
+        currentPage = selectedPage;
     }
 }

@@ -11,13 +11,9 @@ public class PlaceMode : IBuildingMode
     /// </summary>
     public bool Enter()
     {
-        bool lastModeWasPlace = true;
-        if (ServiceLocator.Instance.AccessService<BuildingStateService>().currentMode is PlaceMode)
-        {
-            lastModeWasPlace = false;
-        }
+        bool enteringFromOtherMode = ServiceLocator.Instance.AccessService<BuildingStateService>().currentMode is not PlaceMode;
 
-        if (lastModeWasPlace)
+        if (enteringFromOtherMode)
         {
             CameraMovement.Instance.movementEnabled = true;
 
@@ -31,9 +27,9 @@ public class PlaceMode : IBuildingMode
 
             BuildingSystem.Instance.ShowGrid();
 
-            BuildingSystem.Instance.placingObject.gameObject.GetComponent<ObjectActions>().StartMoving();
+            BuildingSystem.Instance.placingObject.GetComponent<ObjectActions>().StartMoving();
         }
-        return lastModeWasPlace;
+        return enteringFromOtherMode;
     }
 
     public void Exit()
@@ -106,11 +102,11 @@ public class PlaceMode : IBuildingMode
 
         BuildingSystem.Instance.PlaceObject(placeableObject);
         // Keep x and z, snap the height to the building plane, then centre the camera there.
-        var objPosZ = placeableObject.gameObject.transform.position;
-        objPosZ.y = BuildingSystem.Instance.yPos;
+        var snappedPosition = placeableObject.transform.position;
+        snappedPosition.y = BuildingSystem.Instance.yPos;
 
-        placeableObject.gameObject.transform.position = objPosZ;
-        CameraMovement.Instance.SetCameraPosition(objPosZ);
+        placeableObject.transform.position = snappedPosition;
+        CameraMovement.Instance.SetCameraPosition(snappedPosition);
 
         actions.transparentController.SetOriginal();
 

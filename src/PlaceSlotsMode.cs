@@ -291,10 +291,10 @@ public class PlaceSlotsMode : IBuildingMode
     private bool IsInsideSlot(Slot slot, GameObject component)
     {
         var slotCollider = slot.GetComponent<Collider>();
-        var childCollider = component.GetComponent<Collider>();
+        var componentCollider = component.GetComponent<Collider>();
 
-        bool xAxis = childCollider.bounds.min.x >= slotCollider.bounds.min.x && childCollider.bounds.max.x <= slotCollider.bounds.max.x;
-        bool zAxis = childCollider.bounds.min.z >= slotCollider.bounds.min.z && childCollider.bounds.max.z <= slotCollider.bounds.max.z;
+        bool xAxis = componentCollider.bounds.min.x >= slotCollider.bounds.min.x && componentCollider.bounds.max.x <= slotCollider.bounds.max.x;
+        bool zAxis = componentCollider.bounds.min.z >= slotCollider.bounds.min.z && componentCollider.bounds.max.z <= slotCollider.bounds.max.z;
 
         return xAxis && zAxis;
     }

@@ -80,12 +80,12 @@ public class Player : Character
         // Renderer.material gives per-instance copies. Duplicates are skipped so each material is
         // handed to the flash only once.
         var renderers = GetComponentsInChildren<Renderer>();
-        var list = new List<Material>();
+        var materials = new List<Material>();
         foreach (var r in renderers)
         {
-            if (!list.Contains(r.material)) list.Add(r.material);
+            if (!materials.Contains(r.material)) materials.Add(r.material);
         }
-        flashDamage.Setup(list);
+        flashDamage.Setup(materials);
     }
 
     private void OnEnable()
@@ -161,7 +161,7 @@ public class Player : Character
 
     private void Update()
     {
-        GetMovementAmount();
+        UpdateMoveAmount();
         HandleMovement();
         animations.Update();
     }
@@ -181,7 +181,7 @@ public class Player : Character
             lockAbility.LookAtTarget();
     }
 
-    private void GetMovementAmount()
+    private void UpdateMoveAmount()
     {
         // Any input collapses to three levels: 0 when idle, 0.5 for walk and 1 for sprint. Analog
         // magnitude is discarded.
@@ -258,8 +258,7 @@ public class Player : Character
 
         // The roll direction is always flat and non-zero here, so LookRotation gets a valid
         // vector.
-        var lookRotation = Quaternion.LookRotation(rollDir);
-        transform.rotation = lookRotation;
+        transform.rotation = Quaternion.LookRotation(rollDir);
 
         animations.PlayTargetActionAnimation("Roll", true, true);
         playerStats.UseStamina(staminaRollCost);
@@ -418,7 +417,7 @@ public class Player : Character
         // A second berserk is ignored until the charge and its 1 s cooldown have ended.
         if (ultimateRoutine == null)
         {
-            gameObject.GetComponent<SFXPlayer>().PlayClip(8);
+            GetComponent<SFXPlayer>().PlayClip(8);
             // Set first: a charge that stops at once clears it before StartCoroutine returns.
             isInvulnerable = true;
             ultimateRoutine = StartCoroutine(BerserkCharge());
@@ -433,7 +432,7 @@ public class Player : Character
             var skill = slot.equipableComponent as BaseSkill;
             // Empty slots do nothing. The skill fires only after a short turn toward the target or
             // camera heading.
-            StartCoroutine(FaceThenActivateCoroutine(skill, 0.12f));
+            StartCoroutine(FaceThenActivateCoroutine(skill));
         }
     }
 
@@ -511,13 +510,13 @@ public class Player : Character
             transform.rotation = Quaternion.LookRotation(direction);
 
             var hits = Physics.OverlapSphere(transform.position + transform.forward * 0.8f, radius, LayerMask.GetMask("Hero"));
-            var fresh = new HashSet<Enemy>();
+            var enemiesInSphere = new HashSet<Enemy>();
 
             foreach (var hit in hits)
             {
                 if (hit.TryGetComponent<Enemy>(out var enemy))
                 {
-                    fresh.Add(enemy);
+                    enemiesInSphere.Add(enemy);
 
                     // Impact damage is dealt once per enemy per charge, but the push is reapplied
                     // every frame the enemy stays in the sphere.
@@ -537,7 +536,7 @@ public class Player : Character
                 if (enemy == null) continue;
                 // Enemies that left the sphere this frame get AI and navigation back, and physics
                 // is made kinematic again.
-                if (!fresh.Contains(enemy))
+                if (!enemiesInSphere.Contains(enemy))
                 {
                     enemy.disableUpdate = false;
 
@@ -631,9 +630,9 @@ public class Player : Character
         // out of the wall.
         if (Physics.CheckSphere(enemyPos, 1.5f, LayerMask.GetMask("Room")))
         {
-            var fix = (enemyPos - transform.position).normalized;
-            fix.y = 0f;
-            enemy.transform.position += fix * 0.3f;
+            var awayFromPlayer = (enemyPos - transform.position).normalized;
+            awayFromPlayer.y = 0f;
+            enemy.transform.position += awayFromPlayer * 0.3f;
         }
     }
 

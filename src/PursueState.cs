@@ -21,7 +21,7 @@ public class PursueState : State
         if (model == null || model.Player == null)
             return;
 
-        var rb = model.Player.gameObject.GetComponent<Rigidbody>();
+        var rb = model.Player.GetComponent<Rigidbody>();
 
         if (rb == null)
             return;

@@ -38,8 +38,8 @@ public class Pursuit : ISteering
     }
 
     /// <summary>
-    /// a points at where the target will be after TimePrediction seconds and b at where it is now.
-    /// Neither is normalized.
+    /// toPredicted points at where the target will be after TimePrediction seconds and toCurrent
+    /// at where it is now. Neither is normalized.
     /// </summary>
     public virtual Vector3 GetDir()
     {
@@ -48,16 +48,16 @@ public class Pursuit : ISteering
             return Vector3.zero;
         }
 
-        var a = _target.position + _target.linearVelocity * _timePrediction - _self.position;
-        var b = _target.position - _self.position;
+        var toPredicted = _target.position + _target.linearVelocity * _timePrediction - _self.position;
+        var toCurrent = _target.position - _self.position;
 
         // If the predicted point falls behind or beside the current one, chase the current
-        // position. Example: target at (10,0,0) moving (-30,0,0) with prediction 0.5 gives a =
-        // (-5,0,0) and b = (10,0,0), dot -50.
-        if (Vector3.Dot(a, b) < _errorRange)
+        // position. Example: target at (10,0,0) moving (-30,0,0) with prediction 0.5 gives
+        // toPredicted = (-5,0,0) and toCurrent = (10,0,0), dot -50.
+        if (Vector3.Dot(toPredicted, toCurrent) < _errorRange)
         {
-            return b;
+            return toCurrent;
         }
-        return a;
+        return toPredicted;
     }
 }

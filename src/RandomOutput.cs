@@ -23,7 +23,7 @@ public class RandomOutput : Decision
 	public override void Initialise<T>(T metaData)
 	{
 		base.Initialise(metaData);
-		this.enemy = metaData as Enemy;
+		enemy = metaData as Enemy;
 	}
 
 	/// <summary>
@@ -81,8 +81,8 @@ public class RandomOutput : Decision
 	{
 		return new List<DecisionTreeEditorNodeBase>()
 		{
-			(DecisionTreeEditorNodeBase)TrueNode,
-			(DecisionTreeEditorNodeBase)FalseNode,
+			TrueNode,
+			FalseNode,
 		};
 	}
 }

@@ -70,7 +70,7 @@ public class RangedSpreadBehavior : MonoBehaviour, IFlocking
             Vector3 candidateDir = Quaternion.Euler(0f, angle, 0f) * Vector3.forward;
 
             Vector3 candidatePos = _self.Position + candidateDir * settings.repositionCheckDistance;
-            float distanceToPlayer = Vector3.Distance(candidatePos, playerPos);
+            float score = Vector3.Distance(candidatePos, playerPos);
 
             // Penalize positions with wall obstruction
             if (Physics.Linecast(_self.Position + Vector3.up * 0.5f, candidatePos + Vector3.up * 0.5f, wallLayerMask))
@@ -78,17 +78,17 @@ public class RangedSpreadBehavior : MonoBehaviour, IFlocking
                 // The penalty runs before the inertia bonus, so a blocked direction close to the
                 // previous heading can still win; a distance of 10 drops to 1, then gets up to
                 // inertiaBonus added.
-                distanceToPlayer *= 0.1f; // strong penalty
+                score *= 0.1f; // strong penalty
             }
             
             float dot = Vector3.Dot(candidateDir, lastChosenDirection);
-            distanceToPlayer += dot * settings.inertiaBonus;
+            score += dot * settings.inertiaBonus;
             
 
 
-            if (distanceToPlayer > bestScore)
+            if (score > bestScore)
             {
-                bestScore = distanceToPlayer;
+                bestScore = score;
                 bestDir = candidateDir;
             }
         }
@@ -103,12 +103,12 @@ public class RangedSpreadBehavior : MonoBehaviour, IFlocking
         {
             if (other == self) continue;
             Vector3 delta = self.Position - other.Position;
-            float dist = delta.sqrMagnitude;
+            float sqrDist = delta.sqrMagnitude;
             // Comparing squared distances avoids a square root. Each push is scaled by 1/dist², so
             // a neighbour 0.5 away pushes 4 times a unit vector. Coincident boids (dist 0) are
             // skipped.
-            if (dist > 0f && dist < settings.minSeparation * settings.minSeparation)
-                sep += delta.normalized / dist;
+            if (sqrDist > 0f && sqrDist < settings.minSeparation * settings.minSeparation)
+                sep += delta.normalized / sqrDist;
         }
         return sep;
     }

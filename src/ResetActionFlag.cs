@@ -7,7 +7,7 @@ public class ResetActionFlag : StateMachineBehaviour
     /// </summary>
     public override void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
     {
-        Player player = animator.gameObject.GetComponent<Player>();
+        Player player = animator.GetComponent<Player>();
 
         if (player != null)
         {

@@ -9,13 +9,13 @@ public class ResetAttack : StateMachineBehaviour
         // The Enemy is looked up once and cached, on the grandparent when there is one and
         // otherwise on the parent. A grandparent without Enemy leaves it null, and the parent is
         // not tried.
-        if (this.enemy == null && animator.gameObject.transform.parent.parent != null)
+        if (enemy == null && animator.transform.parent.parent != null)
         {
-            enemy = animator.gameObject.transform.parent.parent.gameObject.GetComponent<Enemy>();
+            enemy = animator.transform.parent.parent.GetComponent<Enemy>();
         }
-        else if (this.enemy == null)
+        else if (enemy == null)
         {
-            enemy = animator.gameObject.transform.parent.gameObject.GetComponent<Enemy>();
+            enemy = animator.transform.parent.GetComponent<Enemy>();
         }
 
         if (enemy != null)
