@@ -120,8 +120,6 @@ public class RoleFlockingController : MonoBehaviour
             return;
         }
 
-        bool changed = false;
-
         // 1) Melee → attackRadius (desde encircleRadius)
         if (meleeEncircle != null)
         {
@@ -135,7 +133,6 @@ public class RoleFlockingController : MonoBehaviour
                 var st = _enemy.Stats;
                 st.attackRadius = newAttack;
                 _enemy.Stats = st; // trigger setter
-                changed = true;
             }
         }
 
@@ -148,7 +145,6 @@ public class RoleFlockingController : MonoBehaviour
                 var st = _enemy.Stats;
                 st.pursuitThreshold = newThreshold;
                 _enemy.Stats = st;
-                changed = true;
             }
         }
 
@@ -172,7 +168,6 @@ public class RoleFlockingController : MonoBehaviour
             {
                 st.speed = newSpeed;
                 _enemy.Stats = st;
-                changed = true;
             }
         }
     }

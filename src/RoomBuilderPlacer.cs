@@ -217,9 +217,8 @@ public class RoomBuilderPlacer : MonoBehaviour
         if (placingTile == null) return;
         if (!IsMouseInsideScreen()) return;
         var mousePosition = Mouse.current.position.ReadValue();
-        RaycastHit hit;
 
-        if (Physics.Raycast(Camera.main.ScreenPointToRay(mousePosition), out hit, 100, layer))
+        if (Physics.Raycast(Camera.main.ScreenPointToRay(mousePosition), out RaycastHit hit, 100, layer))
         {
             // The ray point is snapped to a cell corner. Example: with 1-unit cells, a hit at
             // (2.7, 0, 5.2) gives target (2, 0, 5).
@@ -232,9 +231,9 @@ public class RoomBuilderPlacer : MonoBehaviour
             {
                 // Box center and size are in the collider's local space, so these bounds are
                 // local, as in the renderer branch below.
-                Vector3 boxWorldMin = box.center - box.size * 0.5f;
-                Vector3 boxWorldMax = box.center + box.size * 0.5f;
-                totalBounds.SetMinMax(boxWorldMin, boxWorldMax);
+                Vector3 boxLocalMin = box.center - box.size * 0.5f;
+                Vector3 boxLocalMax = box.center + box.size * 0.5f;
+                totalBounds.SetMinMax(boxLocalMin, boxLocalMax);
             }
             else
             {

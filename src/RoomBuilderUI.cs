@@ -53,13 +53,13 @@ public class RoomBuilderUI : MonoBehaviour
         if (room == null) return;
 
         Transform floorsParent = currentRoom.GetComponent<TransparentController>().renderersParent.transform;
-        Transform doorContainers = room.doorContainer;
+        Transform doorContainer = room.doorContainer;
         List<Transform> allChildren = new List<Transform>();
         foreach (Transform child in floorsParent)
         {
             allChildren.Add(child);
         }
-        foreach (Transform child in doorContainers)
+        foreach (Transform child in doorContainer)
         {
             allChildren.Add(child);
         }
@@ -81,7 +81,7 @@ public class RoomBuilderUI : MonoBehaviour
         {
             child.position -= centerOffset;
         }
-        foreach (Transform child in doorContainers)
+        foreach (Transform child in doorContainer)
         {
             child.position -= centerOffset;
         }

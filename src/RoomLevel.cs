@@ -62,7 +62,7 @@ public class RoomLevel : MonoBehaviour
                 break;
         }
         List<RoomSlotData> slots = new();
-        foreach (Transform slot in slotContainer.transform)
+        foreach (Transform slot in slotContainer)
         {
             slots.Add(slot.gameObject.GetComponent<RoomSlot>().GetSlotData());
         }

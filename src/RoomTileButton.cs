@@ -6,15 +6,15 @@ public class RoomTileButton : MonoBehaviour
 {
     [SerializeField] RawImage img;
     [SerializeField] TMP_Text label;
-    GameObject go;
+    GameObject tilePrefab;
 
     /// <summary>
     /// Each call adds another click listener, so the button should be set only once.
     /// </summary>
-    public void SetData(GameObject go)
+    public void SetData(GameObject tilePrefab)
     {
-        this.go = go;
-        label.text = go.name;
-        GetComponent<Button>().onClick.AddListener(() => RoomBuilderPlacer.Instance.StartPlacingTile(go));
+        this.tilePrefab = tilePrefab;
+        label.text = tilePrefab.name;
+        GetComponent<Button>().onClick.AddListener(() => RoomBuilderPlacer.Instance.StartPlacingTile(tilePrefab));
     }
 }

@@ -17,9 +17,9 @@ public class RoomTilesLister : MonoBehaviour
     /// Maps button string ids to tile lists. Door and column have no case here, so those strings do
     /// nothing.
     /// </summary>
-    public void ListTiles(string tiles)
+    public void ListTiles(string tileTypeId)
     {
-        switch (tiles)
+        switch (tileTypeId)
         {
             case "floor":
                 ListTiles(TileType.Floor);
@@ -33,7 +33,7 @@ public class RoomTilesLister : MonoBehaviour
         }
     }
 
-    public void ListTiles(TileType tiles)
+    public void ListTiles(TileType tileType)
     {
         // Destroy is deferred, so the old buttons remain until the end of the frame.
         foreach (Transform child in container)
@@ -41,7 +41,7 @@ public class RoomTilesLister : MonoBehaviour
             Destroy(child.gameObject);
         }
         List<GameObject> listOfTiles;
-        switch (tiles)
+        switch (tileType)
         {
             case TileType.Floor:
                 listOfTiles = floorTiles;
@@ -59,7 +59,7 @@ public class RoomTilesLister : MonoBehaviour
         }
         // The placing type changes together with the list, so a tile picked from this panel is
         // placed as this type.
-        RoomBuilderPlacer.Instance.SetPlacingType(tiles);
+        RoomBuilderPlacer.Instance.SetPlacingType(tileType);
         foreach (GameObject tile in listOfTiles)
         {
             Instantiate(buttonPrefab, container).GetComponent<RoomTileButton>().SetData(tile);

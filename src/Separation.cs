@@ -11,11 +11,11 @@ public class Separation : MonoBehaviour, IFlocking
     public object CurrentSettings => settings;
 
     private IBoid _self;
-    private Transform _t;
+    private Transform _transform;
     void Awake()
     {
         _self = GetComponent<IBoid>();
-        _t = transform;
+        _transform = transform;
     }
 
     public Vector3 GetDir(List<IBoid> boids, IBoid self)
@@ -35,10 +35,10 @@ public class Separation : MonoBehaviour, IFlocking
 
             if (sqrDist < settings.separationRadius * settings.separationRadius)
             {
-                // With radius 2 and distance 0.5, dist is 0.25 and strength 0.75; strength falls
-                // to 0 at the radius.
-                float dist = Mathf.Clamp01(Mathf.Sqrt(sqrDist) / settings.separationRadius);
-                float strength = 1f - dist; // stronger when closer
+                // With radius 2 and distance 0.5, normalizedDist is 0.25 and strength 0.75;
+                // strength falls to 0 at the radius.
+                float normalizedDist = Mathf.Clamp01(Mathf.Sqrt(sqrDist) / settings.separationRadius);
+                float strength = 1f - normalizedDist; // stronger when closer
                 accum -= diff.normalized * strength;
                 count++;
             }

@@ -61,9 +61,9 @@ public class ShouldMove : Decision
 	{
 		return new List<DecisionTreeEditorNodeBase>()
 		{
-			(DecisionTreeEditorNodeBase)TrueNode,
-			(DecisionTreeEditorNodeBase)FalseNode,
-			(DecisionTreeEditorNodeBase)Condition,
+			TrueNode,
+			FalseNode,
+			Condition,
 		};
 	}
 }

@@ -37,9 +37,9 @@ public class SkillTreePool : MonoBehaviour
 
         // Skills already owned are found by name in any skill, ultimate or power slot and removed
         // from the pool for good.
-        var adquiredNames = new HashSet<string>(skills.Concat(ult).Concat(powers).Select(i => i.equipableName));
+        var acquiredNames = new HashSet<string>(skills.Concat(ult).Concat(powers).Select(i => i.equipableName));
 
-        availableSkills = availableSkills.Where(skill => !adquiredNames.Contains(skill.equipableName)).ToList();
+        availableSkills = availableSkills.Where(skill => !acquiredNames.Contains(skill.equipableName)).ToList();
     }
 
     private bool ListSkills()

@@ -94,7 +94,7 @@ public class Slot : MonoBehaviour
 
         instancedSlot = obj;
         // The instance moves to the slot's grandparent, keeping its world pose.
-        instancedSlot.transform.SetParent(this.transform.parent.parent, true);
+        instancedSlot.transform.SetParent(transform.parent.parent, true);
         instancedSlot.GetComponent<ComponentActions>().assignedSlot = this;
     }
 

@@ -81,8 +81,7 @@ public class UnitController : SlotController, ICombatSimulable
         
         if (dir != Vector3.zero)
         {
-            var lookRotation = Quaternion.LookRotation(dir);
-            transform.rotation = lookRotation;
+            transform.rotation = Quaternion.LookRotation(dir);
         }
 
         // The agent is only on while moving and is turned off again on arrival.
@@ -191,8 +190,7 @@ public class UnitController : SlotController, ICombatSimulable
 
         if (dir != Vector3.zero)
         {
-            var lookRotation = Quaternion.LookRotation(dir);
-            transform.rotation = lookRotation;
+            transform.rotation = Quaternion.LookRotation(dir);
         }
 
         string animationToPlay = animatorAttackState;
@@ -232,8 +230,7 @@ public class UnitController : SlotController, ICombatSimulable
                     // Flight time assumes 10 units per second, e.g. a target 5 units away is
                     // reached in 0.5 s; the coroutine waits that long.
                     float timeToTarget = distanceToTarget / speed;
-                    SimulationProjectileController spc = projectileInstance.GetComponent<SimulationProjectileController>();
-                    spc.Launch(target, timeToTarget);
+                    projectileInstance.GetComponent<SimulationProjectileController>().Launch(target, timeToTarget);
                     yield return new WaitForSeconds(timeToTarget);
                 }
                 else
@@ -261,8 +258,7 @@ public class UnitController : SlotController, ICombatSimulable
                 float distanceToTarget = Vector3.Distance(projectilePoint.position, pos);
                 float speed = 10;
                 float timeToTarget = distanceToTarget / speed;
-                SimulationProjectileController spc = projectileInstance.GetComponent<SimulationProjectileController>();
-                spc.Launch(target, timeToTarget);
+                projectileInstance.GetComponent<SimulationProjectileController>().Launch(target, timeToTarget);
                 yield return new WaitForSeconds(timeToTarget);
             }
         }

@@ -20,9 +20,8 @@ public class Weapon : MonoBehaviour
     {
         // Enemy weapons take damage from the owner's stats at Start, overriding the serialized
         // value; SetDamage can still change it later.
-        if(myOwner is Enemy)
+        if(myOwner is Enemy enemy)
         {
-            var enemy = (Enemy)myOwner;
             damage = enemy.Stats.damage;
         }
     }
@@ -70,7 +69,7 @@ public class Weapon : MonoBehaviour
     /// The impact effect spawns at the surface point closest to the weapon and is destroyed after
     /// one second.
     /// </summary>
-    System.Collections.IEnumerator SpawnImpactVFX(Collider other)
+    IEnumerator SpawnImpactVFX(Collider other)
     {
         GameObject impact = Instantiate(hitPrefab, other.ClosestPoint(transform.position), Quaternion.identity);
         yield return new WaitForSeconds(1);
@@ -107,8 +106,8 @@ public class Weapon : MonoBehaviour
         Quaternion startRot = transform.rotation;
 
         // Direction is normalized so forwardDistance alone sets the reach.
-        Vector3 target = direction.normalized;
-        Vector3 endPos = startPos + (target * forwardDistance);
+        Vector3 unitDirection = direction.normalized;
+        Vector3 endPos = startPos + (unitDirection * forwardDistance);
 
         // Time split evenly between forward and back
         float halfDur = totalDuration * 0.5f;
