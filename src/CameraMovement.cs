@@ -242,7 +242,7 @@ public class CameraMovement : MonoBehaviour
         }
         else
         {
-            // Model 2: RMB + mouse delta
+            // Model 2: middle click + mouse delta
             Vector2 mouseDelta = inputs != null ? inputs.Building.MouseDelta.ReadValue<Vector2>() : Vector2.zero;
             if (mouseDelta == Vector2.zero) return;
 

@@ -121,7 +121,7 @@ public abstract class Enemy : Character, IBoid {
         if (disableUpdate)
             return;
         if (!_isKnockedBack && !isStunned && !isAttacking) {
-            // The FSM does not tick while stunned or attacking; movement is stopped instead.
+            // The FSM does not tick while knocked back, stunned or attacking; movement is stopped instead.
             fsm?.Tick();
         } else {
             StopMovement();
